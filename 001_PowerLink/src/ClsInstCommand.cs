@@ -1,5 +1,4 @@
 using System;
-using Locations;
 using NationalInstruments.VisaNS;
 using PowerLink.Logger;
 

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Threading;
-using Core.Utilities.Delegates;
 using PowerLink.Logger;
 
 namespace PowerLink

@@ -7,7 +7,6 @@ using System.Globalization;
 using System.Linq;
 using System.Diagnostics.CodeAnalysis;
 using PowerLink.Logger;
-using Core.Utilities.Delegates;
 
 namespace PowerLink
 {

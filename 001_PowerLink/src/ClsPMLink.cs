@@ -33,13 +33,13 @@ namespace PowerLink
   /// at 1. PM6_5kHz and the names after it count up from 4 in steps of one.
   /// </summary>
   public enum Filter { HIGH = 1, LOW = 2, AUTO = 0, PM1LOWPASS = 3, 
-  PM6_2MHz = 0, PM6_10MHz = 1, PM6_2kHz = 4, PM6_5kHz, PM6_10kHz, PM6_20kHz, PM6_50kHz, PM6_100kHz, PM6_200kHz, PM6_500kHz, PM6_1MHz
+  PM6_2MHz = 0, PM6_10MHz = 1, PM6_2kHz = 4, PM6_5kHz, PM6_10kHz, PM6_20kHz, PM6_50kHz, PM6_100kHz, PM6_200kHz, PM6_500kHz, PM6_1MHz, FIXED
                                                   
   };
 
   
 
-public enum FreqRange { DEFAULT = 0, F10TO1MHZ = 0, F1TO100HZ = 1, F0P1TO10HZ = 2 };
+public enum FreqRange { DEFAULT = 0, F10TO1MHZ = 0, F1TO100HZ = 1, F0P1TO10HZ = 2, LOW = 3, FULL = 4 };
 
 /// <summary>
 /// EXT, EXT1 and AUTO are all 2, and SLOWEXT equals EXT2, so these pairs cannot be told apart after
