@@ -85,8 +85,10 @@ namespace InstrumentSim
                         Serve(client.GetStream(), Model == "PA4000");
                     }
                 }
-                catch (SocketException) { }
-                catch (ObjectDisposedException) { }
+                catch (Exception)
+                {
+                    // Stopped by Dispose.
+                }
             });
             accept.IsBackground = true;
             accept.Start();
@@ -104,11 +106,11 @@ namespace InstrumentSim
 
         private void Serve(Stream stream, bool answerEveryLine)
         {
+            var lines = new StreamReader(stream, Encoding.Latin1);
             var reader = new Thread(() =>
             {
                 try
                 {
-                    var lines = new StreamReader(stream, Encoding.Latin1);
                     string line;
                     while ((line = lines.ReadLine()) != null)
                     {
@@ -120,8 +122,10 @@ namespace InstrumentSim
                         stream.Flush();
                     }
                 }
-                catch (IOException) { }
-                catch (ObjectDisposedException) { }
+                catch (Exception)
+                {
+                    // The link was closed, by Dispose or by the other end.
+                }
             });
             reader.IsBackground = true;
             reader.Start();
