@@ -185,7 +185,7 @@ namespace PowerLink
 
         /// <summary>
         /// This raises the fixed current range of one group by one step and returns false once the
-        /// range is past the last entry of the shunt's table. On a virtual instrument, no commands
+        /// range is at the last entry of the shunt's table. On a virtual instrument, no commands
         /// are sent and the range index is not changed, but the method still returns true.
         /// </summary>
         protected override bool CurrentRangeUp(int GrpNum)
@@ -194,7 +194,7 @@ namespace PowerLink
 
             // Count() is 12 for every shunt row, so the limit check depends only on the table
             // length. It does not use the instrument code.
-            if (Grp.CurrentRange >= AmpRanges[(int)Grp.ShuntType].Count() )
+            if (Grp.CurrentRange >= AmpRanges[(int)Grp.ShuntType].Count() - 1)
             {
                 return false;
             }
