@@ -57,7 +57,7 @@ namespace PowerStudio.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Power Studio.
+        ///   Looks up a localized string similar to PowerStudio.
         /// </summary>
         public static string ProgName {
             get {
