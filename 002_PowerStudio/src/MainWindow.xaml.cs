@@ -67,6 +67,7 @@ namespace PowerStudio
             MessageTimer.InitTimer(this);
 
             HelpButton.ToolTipDescription = "Show " + Properties.Resources.ProgName + " Help";
+            Help.Help.SetFilename(this, Properties.Resources.ProgHelpFile);
 		}
 
         public ClsMessageTimer MessageTimer = new ClsMessageTimer();

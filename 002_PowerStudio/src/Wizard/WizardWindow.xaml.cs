@@ -43,6 +43,7 @@ namespace PowerStudio.Wizard {
         /// </summary>
         public WizardWindow() {
             InitializeComponent();
+            Help.Help.SetFilename(this, Properties.Resources.ProgHelpFile);
 
             _PageIndex = 0;
             // Every button starts disabled. The first PageShow replaces these states with that
