@@ -33,11 +33,11 @@ using PowerStudio.Util;
 using PowerStudio.Setup.Panels;
 using PowerStudio.Properties;
 using PowerStudio.UserData;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 namespace PowerStudio
 {
-	public partial class MainWindow : Microsoft.Windows.Controls.Ribbon.RibbonWindow, INotifyPropertyChanged
+	public partial class MainWindow : System.Windows.Controls.Ribbon.RibbonWindow, INotifyPropertyChanged
 	{
 
         #region Events

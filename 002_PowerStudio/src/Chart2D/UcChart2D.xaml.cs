@@ -13,7 +13,7 @@ using System.Linq;
 using System.ComponentModel;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;

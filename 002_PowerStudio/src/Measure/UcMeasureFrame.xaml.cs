@@ -12,7 +12,7 @@ using System.Threading;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using PowerStudio.Logger;
 using PowerStudio.Error;
 

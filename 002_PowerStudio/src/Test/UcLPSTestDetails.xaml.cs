@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System.Windows.Controls;
 using System.Windows;
 
