@@ -1,10 +1,11 @@
 namespace PowerStudio.Reports
 {
-    using MigraDoc.DocumentObjectModel;
-    using MigraDoc.DocumentObjectModel.Shapes.Charts;
-    using MigraDoc.DocumentObjectModel.Tables;
-    using MigraDoc.Rendering;
-    using PdfSharp.Pdf;
+    using MigraDocCore.DocumentObjectModel;
+    using MigraDocCore.DocumentObjectModel.Shapes.Charts;
+    using MigraDocCore.DocumentObjectModel.Tables;
+    using MigraDocCore.Rendering;
+    using PdfSharpCore.Pdf;
+    using MigraDoc = MigraDocCore;
     using PowerStudio.Converters;
     using PowerStudio.Logger;
     using PowerStudio.Properties;
@@ -97,7 +98,7 @@ namespace PowerStudio.Reports
                     // The first argument selects non-Unicode font encoding. The renderer lays out
                     // the document again on every call, so the same document can be rendered more
                     // than once.
-                    PdfDocumentRenderer renderer = new PdfDocumentRenderer(false, PdfFontEmbedding.Default) {
+                    PdfDocumentRenderer renderer = new PdfDocumentRenderer(false) {
                         Document = this.document
                     };
                     renderer.RenderDocument();
@@ -119,7 +120,7 @@ namespace PowerStudio.Reports
             {
                 if (path != null)
                 {
-                    Process.Start(path);
+                    Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
                 }
             }
             catch (Exception exception2)
@@ -1131,7 +1132,7 @@ namespace PowerStudio.Reports
         {
             MigraDoc.DocumentObjectModel.Style style = document.Styles["Normal"];
             // Segoe UI is used when it is installed; otherwise the body font falls back to Arial.
-            if (MigraDoc.DocumentObjectModel.Font.Exists("Segoe UI"))
+            if (new PdfSharpCore.Utils.FontResolver { NullIfFontNotFound = true }.ResolveTypeface("Segoe UI", false, false) != null)
             {
                 style.Font.Name = "Segoe UI";
             }
