@@ -1,5 +1,4 @@
 using System.Windows;
-using PowerLinkCLR;
 using Microsoft.Win32;
 using System.Windows.Input;
 

@@ -1,5 +1,3 @@
-using PowerLink.Error;
-
 namespace PowerStudio.Chart2D
 {
     /// <summary>

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows;
 using PowerStudio.UserData;
-using PowerStudio.Util.Maths;
 using PowerStudio.Util;
 
 namespace PowerStudio.Chart2D

@@ -13,7 +13,6 @@ using PowerLink;
 using PowerStudio.Logger;
 using PowerStudio.Error;
 
-using PowerStudio.Database;
 using System.Data.Entity.Infrastructure;
 
 

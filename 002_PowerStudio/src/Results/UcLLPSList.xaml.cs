@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using PowerStudio.Test;
 using PowerLink;
-using PowerStudio.Results.ResultsBarGraphs;
 using System.Windows.Threading;
 
 namespace PowerStudio.Results

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using PowerStudio.Test.Hardware;
 using PowerLink;
 
 namespace PowerStudio.Wizard

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using PowerStudio.UserData;
 using PowerStudio.Util;
-using PowerStudio.Util.Maths;
 
 namespace PowerStudio.Setup.PresentationFrame.PresPanels
 {
