@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using PowerStudio.Reports;
-using PowerStudio.Windows;
 
 namespace PowerStudio.Dialogs
 {
@@ -65,7 +64,7 @@ namespace PowerStudio.Dialogs
             }
         }
 
-        public ClsTestResult(Test test)
+        public ClsTestResult(Reports.Test test)
         {
             // The display name is the test's date and time, formatted in the current culture.
             TestResultName = test.DateTime.ToString();
