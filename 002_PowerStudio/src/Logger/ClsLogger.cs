@@ -143,7 +143,7 @@ namespace PowerStudio.Logger
         /// <param name="s2"></param>
         /// <param name="msg"></param>
         //***********************************************
-        public static void Error(string s1, string s2, string msg, Levels level )
+        public static void Error(string s1, string s2, string msg, Levels level = Levels.WARN)
         {
             Log(String.Format("<<< ERROR >>> {0} {1} : {2}", s1, s2, msg), level);
         }
