@@ -13,7 +13,7 @@ namespace PowerStudio.Worksheet
         /// Returns null when the cell info is invalid or the column has no content element for the
         /// item, as when the row is not generated.
         /// </summary>
-        public static DataGridCell GetCellFromCellInfo(DataGridCellInfo dataGridCellInfo)
+        public static DataGridCell GetCellFromCellInfo(this DataGridCellInfo dataGridCellInfo)
         {
             if (!dataGridCellInfo.IsValid)
             {
@@ -55,7 +55,7 @@ namespace PowerStudio.Worksheet
         /// The cell must sit inside a DataGridRow, since the row found is used without a null
         /// check.
         /// </summary>
-        public static int GetRowIndexOfCell(DataGridCell dataGridCell) 
+        public static int GetRowIndexOfCell(this DataGridCell dataGridCell) 
         {
             DataGridRow row = GetDataRowFromCell(dataGridCell);
             int rowIndex = row.GetIndex();
