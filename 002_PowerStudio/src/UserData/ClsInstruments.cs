@@ -17,7 +17,7 @@ namespace PowerStudio.UserData
     /// Connected instruments keyed by serial number. Changes raise PropertyChanged for
     /// "InstrumentHeaders" so bound views reload the header list.
     /// </summary>
-    public class ClsInstruments : INotifyPropertyChanged, IEnumerable
+    public class ClsInstruments : INotifyPropertyChanged, IEnumerable<ClsInstrument>
     {
         #region Private Members
         /// <summary>
@@ -465,11 +465,16 @@ namespace PowerStudio.UserData
             }
         }
 
-        public IEnumerator GetEnumerator()
+        public IEnumerator<ClsInstrument> GetEnumerator()
         {
             // Enumerates ClsSettingData.Instruments, not this instance's dictionary.
             foreach (KeyValuePair<string, ClsInstrument> kvpInstr in ClsSettingData.Instruments.InstrumentDict)
                 yield return kvpInstr.Value;    // Note yield here
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
         #endregion
 
