@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.ComponentModel;
+using Microsoft.Research.DynamicDataDisplay;
 
 namespace PowerStudio.Test
 {
