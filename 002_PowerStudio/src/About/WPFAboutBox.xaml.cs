@@ -54,7 +54,7 @@ namespace PowerStudio.About {
 	private void hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e) {
 	  if(e.Uri != null && !string.IsNullOrEmpty(e.Uri.OriginalString)){
 		var s = e.Uri.AbsoluteUri;
-		Process.Start(new ProcessStartInfo(s));
+		Process.Start(new ProcessStartInfo(s) { UseShellExecute = true });
 		e.Handled = true;
 	  }
 	}
