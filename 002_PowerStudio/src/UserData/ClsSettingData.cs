@@ -504,9 +504,9 @@ namespace PowerStudio.UserData
 
                                 writer.WriteAttributeString("PF", ((bool)channel.Value.MeasureSetting.PF).ToString());
 
-                                writer.WriteAttributeString("Vpkp", ((bool)channel.Value.MeasureSetting.Vpkn).ToString());
+                                writer.WriteAttributeString("Vpkp", ((bool)channel.Value.MeasureSetting.Vpkp).ToString());
 
-                                writer.WriteAttributeString("Vpkn", ((bool)channel.Value.MeasureSetting.Vpkp).ToString());
+                                writer.WriteAttributeString("Vpkn", ((bool)channel.Value.MeasureSetting.Vpkn).ToString());
 
                                 writer.WriteAttributeString("Apkp", ((bool)channel.Value.MeasureSetting.Apkp).ToString());
 
