@@ -485,7 +485,7 @@ namespace PowerStudio.UserData
 			}
 		}
 
-		public string UnitCheck(double val, string un)
+		public static string UnitCheck(double val, string un)
 		{
 			// NaN shows as an empty cell.
 			if (Double.IsNaN(val)) {
