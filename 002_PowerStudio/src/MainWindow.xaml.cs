@@ -817,6 +817,11 @@ namespace PowerStudio
                         testresetRibbonButton.IsEnabled = true;
                         mainGrid.Children.Add(TestObject.UcTestFrame);
                         testDtailsRibbonGroup.Items.Add(TestObject.UcTestDetails);
+                        // The list follows the instruments set up; the test's instrument stays
+                        // chosen, else the first is.
+                        testInstrumentRibbonGalleryCategory.ItemsSource = TestObject.TestInstruments;
+                        testInstrumentRibbonGallery.SelectedItem = testInstrumentRibbonGalleryCategory.Items.Cast<ClsInstrument>()
+                            .FirstOrDefault(x => x.PMConnection.PMxxxx == TestObject.Instrument) ?? testInstrumentRibbonGalleryCategory.Items[0];
                         if (_TestObject.TestIsRunning)
                         {
                             ClsGlobal.ShowStatusMessage("Test running");
@@ -1449,6 +1454,33 @@ namespace PowerStudio
         private void testTypeRibbonGallery_SelectionChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             object o = testTypeRibbonGallery.SelectedValue;
+        }
+
+        /// <summary>
+        /// The chosen instrument's link becomes the test's instrument, and its fitted channels fill
+        /// the channel list, keeping the test's channel where the instrument has it.
+        /// </summary>
+        private void testInstrumentRibbonGallery_SelectionChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            ClsInstrument instrument = testInstrumentRibbonGallery.SelectedItem as ClsInstrument;
+            if (instrument != null)
+            {
+                _TestObject.Instrument = instrument.PMConnection.PMxxxx;
+                List<PowerLink.InstChNum> channels = instrument.PMIdentity.FittedChannels.Keys;
+                testChannelRibbonGalleryCategory.ItemsSource = channels;
+                if (channels.Count > 0)
+                {
+                    testChannelRibbonGallery.SelectedItem = channels.Contains(_TestObject.TestChannel) ? _TestObject.TestChannel : channels[0];
+                }
+            }
+        }
+
+        private void testChannelRibbonGallery_SelectionChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            if (testChannelRibbonGallery.SelectedItem != null)
+            {
+                _TestObject.TestChannel = (PowerLink.InstChNum)testChannelRibbonGallery.SelectedItem;
+            }
         }
 
         private void ResultsTab_Selected(object sender, RoutedEventArgs e)
