@@ -96,7 +96,7 @@ namespace PowerStudio.Test
         public void ReadingChanged(object sender, PropertyChangedEventArgs e)
         {
             //Fit Graph to View, When a new or LoadAdam test is loaded
-            if (e.PropertyName == "StartTime")
+            if (e.PropertyName == "TestDateTime")
             {
                 chartLPSTest.plotter.FitToView();
             }
