@@ -44,7 +44,9 @@ namespace PowerLink
 
   public enum MeasurementType { Vrms, Arms, Watts, VA, VAr, Freq, PF, Vpkp, Vpkn, Vpk, Apkp, Apkn, Apk, Vdc, Adc, Vrmn, Armn, Vcf, Acf, Z, R, X, 
       Hr, WHr, VAHr, VArHr, AHr, Wav, PFav, CVAr, VAHf, VArHf, Vf, Af, Wf, VAf, VArf, PFf, Vrmnf, Armnf, Vthd, Athd, Vdf, Adf, Vtif, Atif,
-      VHarm, AHarm, WHarm, Vrng, Arng};
+      VHarm, AHarm, WHarm, Vrng, Arng,
+      // Worksheet rows that no instrument measures
+      FreqRes, ErrorStatusL1, ErrorStatusL2, FrequencyEfficiency, InputEfficiency, OutputEfficiency, ThreePhaseEfficiency};
 
   /// <summary>
   /// Several names share a value so that each instrument can use its own labels. For example,

@@ -350,7 +350,7 @@ namespace PowerStudio
                         // the types for which the options page shows the choice.
                         if ( CVARsRequested && ( _Instrument.InstrumentType == InstrumentType.DryCal ) )
                         {
-                            _EnergyConsApp.Groups.SetStdMeasurement( MeasurementType.AvPFCompVARS, true, 1 );
+                            _EnergyConsApp.Groups.SetStdMeasurement( MeasurementType.CVAr, true, 1 );
                             _EnergyConsApp.Groups.SetIntegTargetPF( _TargetPF, 1 );
                         }
                         if ( TotalPowerRequested )

@@ -482,12 +482,12 @@ namespace PowerStudio.Chart2D
                 WaveformDimensions();
                 if (this.PMxxxx != null)
                 {
-                    double vFund = PMxxxx.GetStdResult(PowerLink.MeasurementType.eMT_13_Volt_fund, SelectedChannel, PowerLink.ResType.eMN_MVB);
-                    double aFund = PMxxxx.GetStdResult(PowerLink.MeasurementType.eMT_14_Amp_fund, SelectedChannel, PowerLink.ResType.eMN_MVB);
-                    float[] volts = PMxxxx.GetHarmonicWaveform(PowerLink.MeasurementType.eMT_46_Volt_wform_harm,
+                    double vFund = PMxxxx.GetStdResult(PowerLink.MeasurementType.Vf, SelectedChannel, PowerLink.ResType.eMN_MVB);
+                    double aFund = PMxxxx.GetStdResult(PowerLink.MeasurementType.Af, SelectedChannel, PowerLink.ResType.eMN_MVB);
+                    float[] volts = PMxxxx.GetHarmonicWaveform(PowerLink.MeasurementType.VHarm,
                         vFund, SelectedChannel);
 
-                    float[] amps = PMxxxx.GetHarmonicWaveform(PowerLink.MeasurementType.eMT_47_Amp_wform_harm,
+                    float[] amps = PMxxxx.GetHarmonicWaveform(PowerLink.MeasurementType.AHarm,
                         aFund, SelectedChannel);
 
                     float[] watts = null;
@@ -813,15 +813,15 @@ namespace PowerStudio.Chart2D
                     Dictionary<int, ClsHarmBaseResult> harms = new Dictionary<int, ClsHarmBaseResult>();
                     if (AmpHarmSelected)
                     {
-                        harms = PMxxxx.GetHarmonicResult(MeasurementType.eMT_47_Amp_wform_harm, SelectedChannel);
+                        harms = PMxxxx.GetHarmonicResult(MeasurementType.AHarm, SelectedChannel);
                     }
                     else if (VoltHarmSelected)
                     {
-                        harms = PMxxxx.GetHarmonicResult(MeasurementType.eMT_46_Volt_wform_harm, SelectedChannel);
+                        harms = PMxxxx.GetHarmonicResult(MeasurementType.VHarm, SelectedChannel);
                     }
                     else if (WattHarmSelected)
                     {
-                        harms = PMxxxx.GetHarmonicResult(MeasurementType.eMT_48_Watt_wform_harm, SelectedChannel);
+                        harms = PMxxxx.GetHarmonicResult(MeasurementType.WHarm, SelectedChannel);
                     }
                     if (harms != null && harms.Count > 0)
                     {

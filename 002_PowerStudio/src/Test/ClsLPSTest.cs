@@ -551,13 +551,13 @@ namespace PowerStudio.Test
                 }
                
                 double WattsReading = Instrument.GetStdResult(MeasurementType.Watts, TestChannel, ResType.Normal);
-                double PFReading = Instrument.GetStdResult(MeasurementType.PowerFactor, TestChannel, ResType.Normal);
-                double AmpsReading = Instrument.GetStdResult(MeasurementType.Amps, TestChannel, ResType.Normal);
-                double FreqReading = Instrument.GetStdResult(MeasurementType.Frequency, TestChannel, ResType.Normal);
-                double AcfReading = Instrument.GetStdResult(MeasurementType.AmpsCrestFactor, TestChannel, ResType.Normal);
-                double VoltsReading = Instrument.GetStdResult(MeasurementType.Volts, TestChannel, ResType.Normal);
-                double VcfReading = Instrument.GetStdResult(MeasurementType.VoltsCrestFactor, TestChannel, ResType.Normal);
-                double VthcReading = Instrument.GetStdResult(MeasurementType.VoltageTHC, TestChannel, ResType.Normal);
+                double PFReading = Instrument.GetStdResult(MeasurementType.PF, TestChannel, ResType.Normal);
+                double AmpsReading = Instrument.GetStdResult(MeasurementType.Arms, TestChannel, ResType.Normal);
+                double FreqReading = Instrument.GetStdResult(MeasurementType.Freq, TestChannel, ResType.Normal);
+                double AcfReading = Instrument.GetStdResult(MeasurementType.Acf, TestChannel, ResType.Normal);
+                double VoltsReading = Instrument.GetStdResult(MeasurementType.Vrms, TestChannel, ResType.Normal);
+                double VcfReading = Instrument.GetStdResult(MeasurementType.Vcf, TestChannel, ResType.Normal);
+                double VthcReading = Instrument.GetStdResult(MeasurementType.Vthd, TestChannel, ResType.Normal);
 
                 
                 double Ures = Instrument.GetStdUncertainty(MeasurementType.Watts, TestChannel, ResType.Normal);

@@ -911,18 +911,18 @@ namespace PowerStudio.UserData
 						mApp.Groups.GetStdMeasurement(MeasurementType.Z, group),
 						mApp.Groups.GetStdMeasurement(MeasurementType.R, group),
 						mApp.Groups.GetStdMeasurement(MeasurementType.X, group),
-						mApp.Groups.GetHarmEnabledStatus(MeasurementType.HarmVolt, group),
-						mApp.Groups.GetHarmSequence(MeasurementType.HarmVolt, group),
-						mApp.Groups.GetHarmRange(MeasurementType.HarmVolt, group),
-						mApp.Groups.GetHarmFormat(MeasurementType.HarmVolt, group),
-						mApp.Groups.GetHarmEnabledStatus(MeasurementType.HarmWatt, group),
-						mApp.Groups.GetHarmSequence(MeasurementType.HarmWatt, group),
-						mApp.Groups.GetHarmRange(MeasurementType.HarmWatt, group),
-						mApp.Groups.GetHarmFormat(MeasurementType.HarmWatt, group),
-						mApp.Groups.GetHarmEnabledStatus(MeasurementType.HarmAmp, group),
-						mApp.Groups.GetHarmSequence(MeasurementType.HarmAmp, group),
-						mApp.Groups.GetHarmRange(MeasurementType.HarmAmp, group),
-						mApp.Groups.GetHarmFormat(MeasurementType.HarmAmp, group)
+						mApp.Groups.GetHarmEnabledStatus(MeasurementType.VHarm, group),
+						mApp.Groups.GetHarmSequence(MeasurementType.VHarm, group),
+						mApp.Groups.GetHarmRange(MeasurementType.VHarm, group),
+						mApp.Groups.GetHarmFormat(MeasurementType.VHarm, group),
+						mApp.Groups.GetHarmEnabledStatus(MeasurementType.WHarm, group),
+						mApp.Groups.GetHarmSequence(MeasurementType.WHarm, group),
+						mApp.Groups.GetHarmRange(MeasurementType.WHarm, group),
+						mApp.Groups.GetHarmFormat(MeasurementType.WHarm, group),
+						mApp.Groups.GetHarmEnabledStatus(MeasurementType.AHarm, group),
+						mApp.Groups.GetHarmSequence(MeasurementType.AHarm, group),
+						mApp.Groups.GetHarmRange(MeasurementType.AHarm, group),
+						mApp.Groups.GetHarmFormat(MeasurementType.AHarm, group)
 					);
 					// A new object is built for each channel, so channels in a group never share a
 					// setting instance.

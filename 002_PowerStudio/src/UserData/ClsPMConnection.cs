@@ -211,10 +211,10 @@ namespace PowerStudio.UserData
 						}
 
 						if (ms.VThd) {
-							PMxxxx.GroupConfig.SetThdConfig(PowerLink.MeasurementType.VThd, true, ms.ThdRange, ms.ThdSeq, ms.ThdRef, ms.ThdDc, xi);
+							PMxxxx.GroupConfig.SetThdConfig(PowerLink.MeasurementType.Vthd, true, ms.ThdRange, ms.ThdSeq, ms.ThdRef, ms.ThdDc, xi);
 						}
 						if (ms.AThd) {
-							PMxxxx.GroupConfig.SetThdConfig(PowerLink.MeasurementType.AThd, true, ms.ThdRange, ms.ThdSeq, ms.ThdRef, ms.ThdDc, xi);
+							PMxxxx.GroupConfig.SetThdConfig(PowerLink.MeasurementType.Athd, true, ms.ThdRange, ms.ThdSeq, ms.ThdRef, ms.ThdDc, xi);
 						}
 
 						PMxxxx.GroupConfig.SetStdMeasurement(PowerLink.MeasurementType.Vrmn, ms.Vrmn, xi);
@@ -256,9 +256,9 @@ namespace PowerStudio.UserData
 						PMxxxx.GroupConfig.SetStandbyIntegPeriod(cs.StandbyIntegPeriod, xi);
 						PMxxxx.GroupConfig.SetIntegTargetPF(cs.IntegTargetPF, xi);
 
-						PMxxxx.GroupConfig.SetHarmConfig(PowerLink.MeasurementType.HarmVolt, ms.VoltHarm, ms.VoltRange, ms.VoltSeq, ms.VoltFormat, xi);
-						PMxxxx.GroupConfig.SetHarmConfig(PowerLink.MeasurementType.HarmAmp, ms.AmpHarm, ms.AmpRange, ms.AmpSeq, ms.AmpFormat, xi);
-						PMxxxx.GroupConfig.SetHarmConfig(PowerLink.MeasurementType.HarmWatt, ms.WattHarm, ms.WattRange, ms.WattSeq, ms.WattFormat, xi);
+						PMxxxx.GroupConfig.SetHarmConfig(PowerLink.MeasurementType.VHarm, ms.VoltHarm, ms.VoltRange, ms.VoltSeq, ms.VoltFormat, xi);
+						PMxxxx.GroupConfig.SetHarmConfig(PowerLink.MeasurementType.AHarm, ms.AmpHarm, ms.AmpRange, ms.AmpSeq, ms.AmpFormat, xi);
+						PMxxxx.GroupConfig.SetHarmConfig(PowerLink.MeasurementType.WHarm, ms.WattHarm, ms.WattRange, ms.WattSeq, ms.WattFormat, xi);
 					}
 				}
 
@@ -341,17 +341,17 @@ namespace PowerStudio.UserData
 											// A format above zero means harmonics are shown as a
 											// percentage of the fundamental.
 											switch (kvp.Value.Meas) {
-												case MeasurementType.HarmVolt:
+												case MeasurementType.VHarm:
 													if (ms.VoltFormat > 0) {
 														needsGlobalHfCalc = true;
 													}
 													break;
-												case MeasurementType.HarmAmp:
+												case MeasurementType.AHarm:
 													if (ms.AmpFormat > 0) {
 														needsGlobalHfCalc = true;
 													}
 													break;
-												case MeasurementType.HarmWatt:
+												case MeasurementType.WHarm:
 													if (ms.WattFormat > 0) {
 														needsGlobalHfCalc = true;
 													}
@@ -383,7 +383,7 @@ namespace PowerStudio.UserData
 												} else {
 													// Watt harmonics use the real part; volt and amp
 													// harmonics use the magnitude.
-													if (kvp.Value.Meas == MeasurementType.HarmWatt) {
+													if (kvp.Value.Meas == MeasurementType.WHarm) {
 														xt = xh.RealAvg;
 														xmn = xh.RealMin;
 														xmx = xh.RealMax;
@@ -407,10 +407,10 @@ namespace PowerStudio.UserData
 													// Only volt and amp harmonics go to the results
 													// store, with the value as scaled above.
 													switch (kvp.Value.Meas) {
-														case MeasurementType.HarmVolt:
+														case MeasurementType.VHarm:
 															ClsResultsDatabase.StoreHarmResult(xt, xh.DegAvg, kvp.Value.nHarm, thisMR.VoltHarms.Harmonics);
 															break;
-														case MeasurementType.HarmAmp:
+														case MeasurementType.AHarm:
 															ClsResultsDatabase.StoreHarmResult(xt, xh.DegAvg, kvp.Value.nHarm, thisMR.AmpHarms.Harmonics);
 															break;
 													}

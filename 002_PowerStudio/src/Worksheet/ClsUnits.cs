@@ -150,9 +150,9 @@ namespace PowerStudio.Worksheet
                         case MeasurementType.Apkn:
                             Add("Apk-", "A", type);
                             break;
-                        case MeasurementType.Impedance:
-                        case MeasurementType.Resis:
-                        case MeasurementType.Xres:
+                        case MeasurementType.Z:
+                        case MeasurementType.R:
+                        case MeasurementType.X:
                             Add(type.ToString(), "Ω", type);
                             break;
                         case MeasurementType.FreqRes:
@@ -169,14 +169,14 @@ namespace PowerStudio.Worksheet
                             break;
                         // Harmonics 1 to 99 each get a magnitude row "Vh{n}m" in V and a phase row
                         // "Vh{n}p" in degrees.
-                        case MeasurementType.VoltHarmAll:
+                        case MeasurementType.VHarm:
                             for (int harm = 1; harm <= 99; harm++)
                             {
                                 Add(string.Format("Vh{0}m", harm), "V", type, harm);
                                 Add(string.Format("Vh{0}p", harm), "°", type, harm, true);
                             }
                             break;
-                        case MeasurementType.AmpHarmAll:
+                        case MeasurementType.AHarm:
                             for (int harm = 1; harm <= 99; harm++)
                             {
                                 Add(string.Format("Ah{0}m", harm), "A", type, harm);
@@ -184,7 +184,7 @@ namespace PowerStudio.Worksheet
                             }
                             break;
                         // Watt harmonics have magnitude rows only, with no phase rows.
-                        case MeasurementType.WattHarmAll:
+                        case MeasurementType.WHarm:
                             for (int harm = 1; harm <= 99; harm++)
                             {
                                 Add(string.Format("Wh{0}m", harm), "W", type, harm);
