@@ -64,15 +64,15 @@ namespace PowerStudio.ProgramData
             // the BallastOutput1Ch, BalastEfficiency3Ch, PWMDriveOutput1Ch, PWMDriveEfficiency4Ch
             // and PWMDriveEfficiency3Ch blocks above the ones derived from them.
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
 
             // The value 13 and the option codes appear unchanged in every harmonic and THD setup
             // in this file. Changing one preset's value makes it differ from all the others.
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             // The key is taken from the app's own ID and Instrument, which is also what the
             // indexer checks. A repeated pair throws ArgumentException here and stops Init,
@@ -90,16 +90,15 @@ namespace PowerStudio.ProgramData
                 MeasureAppCategoryID.CatGeneral,
                 InstrumentType.Instr1_WT230);
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdI, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Pst, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Athd, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -113,14 +112,14 @@ namespace PowerStudio.ProgramData
                 InstrumentType.Instr1_WT230);
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(GroupA, "Inverter Input");
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
             
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -136,11 +135,10 @@ namespace PowerStudio.ProgramData
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(GroupA, "Inverter Output");
 
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.CrestF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.theta, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Acf, Enabled, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -155,15 +153,15 @@ namespace PowerStudio.ProgramData
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(GroupA, "Ballast Input");
 
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.Freq, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -183,17 +181,17 @@ namespace PowerStudio.ProgramData
             app.Groups.SetOperatingMode(Mode.Normal, GroupA);
             app.Groups.SetBallastModFreq(50, GroupA);
 
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU,  Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd,  Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.Freq, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
             // Unlike the WT500 and WT3000 ballast output presets, current harmonics are registered
             // but disabled here.
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Disabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Disabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -211,16 +209,16 @@ namespace PowerStudio.ProgramData
             app.Groups.SetFilter(Filter.FilterWide, 1);
             app.Groups.SetOperatingMode(Mode.Standby, 1);
             app.Groups.SetStandbyIntegPeriod(10, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, 1);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, 1);
             app.Groups.SetStdMeasurement(MeasurementType.Freq, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.thdI, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Athd, Enabled, 1);
             // Only voltage THD is configured here. The WT500 standby preset also configures
-            // current THD and enables Pst.
-            app.Groups.SetThdConfig(MeasurementType.UThd_Results, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
+            // current THD.
+            app.Groups.SetThdConfig(MeasurementType.Vthd, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -240,15 +238,14 @@ namespace PowerStudio.ProgramData
             app.Groups.SetFilter(Filter.FilterWide, 1);
             app.Groups.SetFrequencySource(FreqSource.UrangeU1Freq, 1);
             app.Groups.SetAmpAutoUp(Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, 1);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.thdI, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.Pst, Enabled, 1);
-            app.Groups.SetThdConfig( MeasurementType.UThd_Results, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
-            app.Groups.SetThdConfig(MeasurementType.IThd_Results, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Athd, Enabled, 1);
+            app.Groups.SetThdConfig( MeasurementType.Vthd, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
+            app.Groups.SetThdConfig(MeasurementType.Athd, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -266,13 +263,13 @@ namespace PowerStudio.ProgramData
             // All WT330 presets put FilterHz500 on GroupA. The default presets for the other
             // instruments set no filter.
             app.Groups.SetFilter(Filter.FilterHz500, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -286,16 +283,15 @@ namespace PowerStudio.ProgramData
                 InstrumentType.Instr4_WT330);
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetFilter(Filter.FilterHz500, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdI, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Pst, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Athd, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -310,14 +306,14 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetFilter(Filter.FilterHz500, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -333,11 +329,10 @@ namespace PowerStudio.ProgramData
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetFilter(Filter.FilterHz500, GroupA);
 
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.CrestF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.theta, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Acf, Enabled, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -356,13 +351,13 @@ namespace PowerStudio.ProgramData
             // All WT5000 presets take frequency from the I1 current range. The standby compliance
             // presets use U1 instead.
             app.Groups.SetFrequencySource(FreqSource.IrangeI1Freq, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -377,16 +372,15 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetFrequencySource(FreqSource.IrangeI1Freq, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdI, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Pst, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Athd, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -401,14 +395,14 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetFrequencySource(FreqSource.IrangeI1Freq, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -423,11 +417,10 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetFrequencySource(FreqSource.IrangeI1Freq, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.CrestF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.theta, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Acf, Enabled, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -448,13 +441,13 @@ namespace PowerStudio.ProgramData
             for (var group = GroupA; group <= GroupD; group++)
             {
                 app.Groups.SetWiring((InstChNum)group, Wiring.WiringSingle1Phase, group);
-                app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, group);
-                app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, group);
-                app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, group);
+                app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, group);
+                app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, group);
+                app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, group);
                 app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, group);
 
-                app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, group);
-                app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, group);
+                app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, group);
+                app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, group);
             }
 
             // RequiredChannelCount is not assigned for this four-group default.
@@ -471,16 +464,15 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(1, "Input Group");
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdI, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Pst, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Athd, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -495,14 +487,14 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(GroupA, "Inverter Input");
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -517,11 +509,10 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(GroupA, "Inverter Output");
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.CrestF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.theta, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Acf, Enabled, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -536,25 +527,24 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(GroupA, "Inverter Input");
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             // The output group sits on ChNum2, one channel per group, which gives the
             // RequiredChannelCount of 2 below.
             app.Groups.SetWiring(InstChNum.ChNum2, Wiring.WiringSingle1Phase, GroupB);
             app.Groups.SetName(GroupB, "Inverter Output");
 
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.CrestF, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.theta, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Acf, Enabled, GroupB);
 
             app.RequiredChannelCount = 2;
 
@@ -573,15 +563,15 @@ namespace PowerStudio.ProgramData
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(GroupA, "Ballast Input");
 
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.Freq, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -600,15 +590,15 @@ namespace PowerStudio.ProgramData
             app.Groups.SetOperatingMode( Mode.Normal, GroupA);
             app.Groups.SetBallastModFreq( 50, GroupA);
 
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.Freq, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -648,15 +638,15 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(GroupA, "Ballast Input");
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.Freq, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             // GroupB uses CurrentAddSingle from ChNum2. One channel for GroupA plus two for GroupB
             // gives the RequiredChannelCount of 3 below.
@@ -667,15 +657,15 @@ namespace PowerStudio.ProgramData
             app.Groups.SetBallastModFreq(50, GroupB);
             app.Groups.SetSumResults(true, GroupB);
 
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupB);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupB);
             app.Groups.SetStdMeasurement(MeasurementType.Freq, Enabled, GroupB);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupB);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupB);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupB);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupB);
 
             app.RequiredChannelCount = 3;
 
@@ -715,16 +705,15 @@ namespace PowerStudio.ProgramData
             app.Groups.SetFilter(Filter.FilterWide, 1);
             app.Groups.SetOperatingMode(Mode.Standby, 1);
             app.Groups.SetStandbyIntegPeriod(10, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, 1);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, 1);
             app.Groups.SetStdMeasurement(MeasurementType.Freq, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.thdI, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.Pst, Enabled, 1);
-            app.Groups.SetThdConfig(MeasurementType.UThd_Results, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
-            app.Groups.SetThdConfig(MeasurementType.IThd_Results, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Athd, Enabled, 1);
+            app.Groups.SetThdConfig(MeasurementType.Vthd, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
+            app.Groups.SetThdConfig(MeasurementType.Athd, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -743,15 +732,14 @@ namespace PowerStudio.ProgramData
             app.Groups.SetFilter(Filter.FilterWide, 1);
             app.Groups.SetFrequencySource(FreqSource.UrangeU1Freq, 1);
             app.Groups.SetAmpAutoUp(Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, 1);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.thdI, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.Pst, Enabled, 1);
-            app.Groups.SetThdConfig( MeasurementType.UThd_Results, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
-            app.Groups.SetThdConfig(MeasurementType.IThd_Results, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Athd, Enabled, 1);
+            app.Groups.SetThdConfig( MeasurementType.Vthd, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
+            app.Groups.SetThdConfig(MeasurementType.Athd, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -771,13 +759,13 @@ namespace PowerStudio.ProgramData
             app.Groups.SetFilter(Filter.FilterWide, GroupA);
             app.Groups.SetOperatingMode(Mode.PWMDrive, GroupA);
 
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -814,25 +802,25 @@ namespace PowerStudio.ProgramData
             // gives 2 + 2 = 4, matching RequiredChannelCount.
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.CurrentAddSingle, GroupA);
             app.Groups.SetName( GroupA, "Drive Input");
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
             app.Groups.SetSumResults(true, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             app.Groups.SetWiring(InstChNum.ChNum3, Wiring.CurrentAddSingle, GroupB);
             app.Groups.SetName(GroupB, "Drive Output");
             app.Groups.SetFilter(Filter.FilterWide, GroupB);
             app.Groups.SetOperatingMode(Mode.PWMDrive, GroupB);
             app.Groups.SetSumResults(true, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupB);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupB);
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupB);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupB);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupB);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupB);
 
             app.RequiredChannelCount = 4;
 
@@ -890,24 +878,19 @@ namespace PowerStudio.ProgramData
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(GroupA, "Input Group");
             // Energy presets run GroupA in ElectronicLoad mode. The WT500 version also enables
-            // IntegTime and the q and WQ results; the WT3000 one enables only the WP values.
+            // the hours, amp-hours and VAr-hours; the WT3000 one enables only the watt-hours.
             app.Groups.SetOperatingMode(Mode.ElectronicLoad, GroupA);
 
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdI, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Pst, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.IntegTime, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.WP, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.WP_Plus, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.q, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.q_Plus, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.q_Minus, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.WQ, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.WP_Minus, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Athd, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Hr, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.WHr, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.AHr, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.VArHr, Enabled, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -926,13 +909,13 @@ namespace PowerStudio.ProgramData
             for (var group = GroupA; group <= GroupF; group++)
             {
                 app.Groups.SetWiring((InstChNum)group, Wiring.WiringSingle1Phase, group);
-                app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, group);
-                app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, group);
-                app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, group);
+                app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, group);
+                app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, group);
+                app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, group);
                 app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, group);
 
-                app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, group);
-                app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, group);
+                app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, group);
+                app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, group);
             }
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
@@ -948,16 +931,15 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(1, "Input Group");
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdI, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Pst, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Athd, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -972,14 +954,14 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(GroupA, "Inverter Input");
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -994,11 +976,10 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(GroupA, "Inverter Output");
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.CrestF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.theta, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Acf, Enabled, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -1013,23 +994,22 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(GroupA, "Inverter Input");
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             app.Groups.SetWiring(InstChNum.ChNum2, Wiring.WiringSingle1Phase, GroupB);
             app.Groups.SetName(GroupB, "Inverter Output");
 
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.CrestF, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.theta, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Acf, Enabled, GroupB);
 
             app.RequiredChannelCount = 2;
 
@@ -1047,15 +1027,15 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(GroupA, "Ballast Input");
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.Freq, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -1074,15 +1054,15 @@ namespace PowerStudio.ProgramData
             app.Groups.SetOperatingMode(Mode.Normal, GroupA);
             app.Groups.SetBallastModFreq(50, GroupA);
 
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.Freq, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -1116,15 +1096,15 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(GroupA, "Ballast Input");
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.Freq, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             app.Groups.SetWiring(InstChNum.ChNum2, Wiring.CurrentAddSingle, GroupB);
             app.Groups.SetName(GroupB, "Ballast Output");
@@ -1133,15 +1113,15 @@ namespace PowerStudio.ProgramData
             app.Groups.SetBallastModFreq(50, GroupB);
             app.Groups.SetSumResults(true, GroupB);
 
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupB);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupB);
             app.Groups.SetStdMeasurement(MeasurementType.Freq, Enabled, GroupB);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupB);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupB);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupB);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupB);
 
             app.RequiredChannelCount = 3;
 
@@ -1181,12 +1161,12 @@ namespace PowerStudio.ProgramData
             app.Groups.SetFilter(Filter.FilterNormal, GroupA);
             app.Groups.SetOperatingMode(Mode.PWMDrive, GroupA);
 
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
@@ -1222,24 +1202,24 @@ namespace PowerStudio.ProgramData
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.CurrentAddSingle, GroupA);
             app.Groups.SetName(GroupA,  "Drive Input");
             app.Groups.SetSumResults(true, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             app.Groups.SetWiring(InstChNum.ChNum3, Wiring.CurrentAddSingle, GroupB);
             app.Groups.SetName(GroupB, "Drive Output");
             app.Groups.SetFilter(Filter.FilterNormal, GroupB);
             app.Groups.SetOperatingMode(Mode.PWMDrive, GroupB);
             app.Groups.SetSumResults(true, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupB);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupB);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupB);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupB);
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupB);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupB);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupB);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupB);
 
 
             app.RequiredChannelCount = 4;
@@ -1296,16 +1276,13 @@ namespace PowerStudio.ProgramData
             app.Groups.SetName(GroupA, "Input Group");
             app.Groups.SetOperatingMode(Mode.ElectronicLoad, GroupA);
 
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdI, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Pst, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.WP, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.WP_Plus, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.WP_Minus, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Athd, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.WHr, Enabled, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -1321,13 +1298,13 @@ namespace PowerStudio.ProgramData
                 InstrumentType.Instr6_WT310);
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -1341,16 +1318,15 @@ namespace PowerStudio.ProgramData
                 InstrumentType.Instr6_WT310);
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdI, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Pst, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Athd, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -1365,14 +1341,14 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(GroupA, "Inverter Input");
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -1387,11 +1363,10 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(GroupA, "Inverter Output");
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.CrestF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.theta, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Acf, Enabled, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -1406,15 +1381,15 @@ namespace PowerStudio.ProgramData
 
             app.Groups.SetWiring(InstChNum.ChNum1, Wiring.WiringSingle1Phase, GroupA);
             app.Groups.SetName(GroupA, "Ballast Input");
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.Freq, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -1433,16 +1408,16 @@ namespace PowerStudio.ProgramData
             app.Groups.SetOperatingMode(Mode.Normal, GroupA);
             app.Groups.SetBallastModFreq(50, GroupA);
 
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, GroupA);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, GroupA);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, GroupA);
             app.Groups.SetStdMeasurement(MeasurementType.Freq, Enabled, GroupA);
 
-            app.Groups.SetHarmConfig(MeasurementType.UHarm_Magnitude, Enabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.VHarm, Enabled, 13, OddAndEven, Absolute, GroupA);
             // As on the WT230, current harmonics are registered but disabled for ballast output.
-            app.Groups.SetHarmConfig(MeasurementType.IHarm_Magnitude, Disabled, 13, OddAndEven, Absolute, GroupA);
+            app.Groups.SetHarmConfig(MeasurementType.AHarm, Disabled, 13, OddAndEven, Absolute, GroupA);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -1461,14 +1436,14 @@ namespace PowerStudio.ProgramData
             app.Groups.SetFilter(Filter.FilterWide, 1);
             app.Groups.SetOperatingMode(Mode.Standby, 1);
             app.Groups.SetStandbyIntegPeriod(10, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, 1);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, 1);
             app.Groups.SetStdMeasurement(MeasurementType.Freq, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.thdI, Enabled, 1);
-            app.Groups.SetThdConfig(MeasurementType.UThd_Results, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Athd, Enabled, 1);
+            app.Groups.SetThdConfig(MeasurementType.Vthd, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
 
@@ -1487,15 +1462,14 @@ namespace PowerStudio.ProgramData
             app.Groups.SetFilter(Filter.FilterWide, 1);
             app.Groups.SetFrequencySource(FreqSource.UrangeU1Freq, 1);
             app.Groups.SetAmpAutoUp(Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.Urms, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.Irms, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.P, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Vrms, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Arms, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Watts, Enabled, 1);
             app.Groups.SetStdMeasurement(MeasurementType.PF, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.thdU, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.thdI, Enabled, 1);
-            app.Groups.SetStdMeasurement(MeasurementType.Pst, Enabled, 1);
-            app.Groups.SetThdConfig(MeasurementType.UThd_Results, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
-            app.Groups.SetThdConfig(MeasurementType.IThd_Results, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Vthd, Enabled, 1);
+            app.Groups.SetStdMeasurement(MeasurementType.Athd, Enabled, 1);
+            app.Groups.SetThdConfig(MeasurementType.Vthd, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
+            app.Groups.SetThdConfig(MeasurementType.Athd, Enabled, 13, ExcludeDC, ThdRefFund, SeriesFormula, 1);
 
 
             this.Add(new Tuple<MeasurementAppID, InstrumentType>(app.ID, app.Instrument), app);
