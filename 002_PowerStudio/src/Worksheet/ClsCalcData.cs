@@ -721,8 +721,9 @@ namespace PowerStudio.Worksheet
                     break;
                 }
             }
-            // Flushes the last token.
-            calcError = SaveToken(isLocation, isNumeric, sb);
+            // Flushes the last token, unless an earlier token has already failed.
+            if (calcError == CalcErrorEnum.NONE)
+                calcError = SaveToken(isLocation, isNumeric, sb);
             if (calcError == CalcErrorEnum.NONE)
             {
                 if (parenLevel > 0)
