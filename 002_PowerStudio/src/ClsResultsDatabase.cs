@@ -707,11 +707,11 @@ namespace PowerStudio
                     // Only column 1 is auto-fitted; the reading columns keep their default width.
                     ws.Cells[2, 1].AutoFitColumns();
                     // A column is hidden when its first data row reads NaN or empty, so the
-                    // decision rests on the first reading only. With no data rows, cell [2, x] is
-                    // null and ToString throws, which is caught below.
+                    // decision rests on the first reading only. A reading stored as null leaves
+                    // its cell empty.
                     for (int x = 2; x <= t.Columns.Count; x++) // skip taken
                     {
-                        string s = ws.Cells[2, x].Value.ToString();
+                        string s = Convert.ToString(ws.Cells[2, x].Value);
                         if (s == "NaN" || s == "")
                         {
                             ws.Column(x).Hidden = true;
