@@ -260,20 +260,11 @@ namespace PowerLink
 
         public void SetWiring(InstChNum ChStart, Wiring value, int group = 1)
         {
-            // Any wiring other than 1P2W creates or updates the group with its first channel.
-            if (value != Wiring._1P2W)
-            {
-                this.EnsureGroupExists(group);
-                ClsGroup grp = GroupDict[group];
-                grp.FirstChanNumInGroup = ChStart;
-                grp.WiringType = value;
-            }
-            else
-            {
-                // 1P2W removes the group, except group 1, which is kept unchanged.
-                if(group != 1 && GroupDict.ContainsKey(group))
-                    GroupDict.Remove(group);
-            }
+            // Creates or updates the group with its first channel and wiring.
+            this.EnsureGroupExists(group);
+            ClsGroup grp = GroupDict[group];
+            grp.FirstChanNumInGroup = ChStart;
+            grp.WiringType = value;
         }
 
         public void SetSumResults(bool bEnabled, int group = 1)

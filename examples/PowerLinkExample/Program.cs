@@ -33,7 +33,7 @@ namespace PowerLinkExample
             var manager = new ClsInstManager(true);
             foreach (ClsPMIdentity found in manager.Identities)
             {
-                Console.WriteLine("{0,-7} {1,-14} {2,-34} channels: {3}", found.PMType, found.SerialNum,
+                Console.WriteLine("{0,-7} {1,-14} {2,-34} channels: {3}", found.InstrumentName, found.SerialNum,
                     found.CommsResource, string.Join(",", found.FittedChannels.Keys));
             }
 

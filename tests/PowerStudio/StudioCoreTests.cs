@@ -37,6 +37,19 @@ namespace PowerStudio.Tests.Studio
             Assert.True(apps[MeasurementAppID.AppDefault, InstrumentType.PA1000].Groups.GetStdMeasurement(MeasurementType.Vrms, 1));
         }
 
+        [Fact]
+        public void SinglePhasePreset_PutsEachGroupOnItsOwnChannel()
+        {
+            var apps = new ClsMeasurementApps();
+            apps.Init();
+            ClsGroupConfig groups = apps[MeasurementAppID.AppInverterEfficiency, InstrumentType.PA4000].Groups;
+
+            Assert.Equal(Wiring._1P2W, groups.GetWiring(1));
+            Assert.Equal(1, groups.GetFirstChanNumInGroup(1));
+            Assert.Equal(Wiring._1P2W, groups.GetWiring(2));
+            Assert.Equal(2, groups.GetFirstChanNumInGroup(2));
+        }
+
         private static ClsCalcData Worksheet(params double[] column1)
         {
             var data = new ClsCalcData();

@@ -47,6 +47,7 @@ namespace PowerStudio.Dialogs {
                 PowerStudio.UserData.ClsSettingData.NetworkInterfaceIPs.Add(i.IPAddr);
             }
             PowerStudio.UserData.ClsSettingData.SendNetworkDevicesToInstManager();
+            DialogResult = true;
         }
         #endregion
 

@@ -58,6 +58,8 @@ namespace PowerStudio.Dialogs {
                     ClsSettingData.ComPorts.Add(new Tuple<string,short>(aCom.ComName,aCom.ComNum));
                 }
             }
+            ClsSettingData.SendComPortsToInstManager();
+            DialogResult = true;
         }
 
         #region PropertyChanged
