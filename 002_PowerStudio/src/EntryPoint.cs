@@ -41,8 +41,9 @@ namespace PowerStudio
         {
             base.OnStartupNextInstance(eventArgs);
 
-            // Brings the existing main window forward for the repeated launch.
-            app.Activate();
+            // Brings the existing main window forward for the repeated launch. This runs off the
+            // UI thread, so the window is reached through the app's dispatcher.
+            app.Dispatcher.BeginInvoke(new Action(app.Activate));
         }
     }
 }

@@ -399,6 +399,7 @@ namespace PowerStudio
             MeasureFrame.DisplayDataGridWithoutRunning(false);
             // title
             ClsGlobal.WriteTitle("New Project");
+            _FileName = "";
 
         }
 
@@ -687,7 +688,7 @@ namespace PowerStudio
 
         /// <summary>
         /// There are always exactly ten fixed slots, rgi0 to rgi9, and entries past the tenth are
-        /// not shown. An empty slot gets a null ToolTip and keeps any old Content.
+        /// not shown. An empty slot gets a null ToolTip and Content.
         /// RibbonGalleryItem_MouseDown treats a null ToolTip as an unused slot.
         /// </summary>
         private void RecentsToRibbon()
@@ -749,6 +750,7 @@ namespace PowerStudio
                 }
                 if (fileName == "")
                 {
+                    rgi.Content = null;
                     rgi.ToolTip = null;
                 }
                 else
@@ -1144,7 +1146,7 @@ namespace PowerStudio
         private void RibbonGalleryItem_MouseEnter(object sender, MouseEventArgs e)
         {
             RibbonGalleryItem rgi = sender as RibbonGalleryItem;
-            // Content stays null only for slots never filled, so those slots get no hover colour.
+            // Content is null for empty slots, so those slots get no hover colour.
             if (rgi.Content != null)
             {
                 rgi.Background = System.Windows.Media.Brushes.LightBlue;
