@@ -1314,9 +1314,10 @@ namespace PowerStudio
                 }
 
                 // bGood is true only if at least one instrument is connected. A session row is
-                // created only when measurements are also running; otherwise ThisSessionId keeps
-                // its earlier value.
-                if (bGood && ClsGlobal.MeasurementsRunningFlag)
+                // created when measurements are also running, or on a restart (the upload of
+                // Start, before the running flag is set again); otherwise ThisSessionId keeps its
+                // earlier value.
+                if (bGood && (ClsGlobal.MeasurementsRunningFlag || bRestart))
                 {
                     // The Id comes from the clock ticks, so session Ids rise with start time. The
                     // row is looked up again below by StartTime.

@@ -8,8 +8,8 @@ namespace PowerStudio.Chart2D
         #region Constructors
         static CloseableTabItem()
         {
-            // Makes WPF look for a theme style keyed to this type. Without one, no template
-            // supplies PART_Close.
+            // Makes WPF look for a theme style keyed to this type. There is none: the style for
+            // this type in App.xaml supplies the template with PART_Close.
             DefaultStyleKeyProperty.OverrideMetadata(typeof(CloseableTabItem),
                     new FrameworkPropertyMetadata(typeof(CloseableTabItem)));
         }
