@@ -813,6 +813,7 @@ namespace PowerStudio
                     // Reads the panels first so a test uses setup edits that have not been
                     // applied.
                     ClsSettingData.Instruments.ReadAllInstrumentsFromScreen();
+                    testUcStandardsSelection.MainTest = TestObject as ClsLPSTest;
                     if (TestObject.TestInstruments.Count > 0)
                     {
                         testrunRibbonButton.IsEnabled = true;
@@ -843,6 +844,7 @@ namespace PowerStudio
 
                         mainGrid.Children.Add(ResultsObject.UcResultsFrame);
                         resultsDtailsRibbonGroup.Items.Add(ResultsObject.UcTestDetails);
+                        resultsUcStandardsSelection.MainTest = ResultsObject as ClsLPSTest;
                     }
                     break;
                 default:

@@ -80,6 +80,7 @@ namespace PowerStudio.Dialogs
 
 		private void closeButton_Click(object sender, RoutedEventArgs e)
 			{
+			Close();
 			}
 
 		private void openButton_Click(object sender, RoutedEventArgs e)

@@ -253,6 +253,8 @@ namespace PowerStudio.Reports
                 // Leaving edit mode on a new selection makes the fields read-only again; OneWay
                 // bindings show the new item's values.
                 if (IsInEditMode) IsInEditMode = false;
+                // The manufacturer form follows the product, so a save keeps its manufacturer.
+                this.ManufacturerContactForm.SetContactFromId(((Product)this.selectionListBox.SelectedItem).ManufacturerId);
                 if (NewSelection != null) NewSelection(this, new EventArgs());
                 this.editButton.Visibility = Visibility.Visible;
                 this.productScrollViewer.ScrollToHome();

@@ -95,10 +95,10 @@ namespace PowerStudio.Reports
                 if ((nullable.GetValueOrDefault() == true) && nullable.HasValue)
                 {
                     path = dialog.FileName;
-                    // The first argument selects non-Unicode font encoding. The renderer lays out
-                    // the document again on every call, so the same document can be rendered more
-                    // than once.
-                    PdfDocumentRenderer renderer = new PdfDocumentRenderer(false) {
+                    // The first argument selects Unicode font encoding, which the micro sign of
+                    // the sub-milliwatt units needs. The renderer lays out the document again on
+                    // every call, so the same document can be rendered more than once.
+                    PdfDocumentRenderer renderer = new PdfDocumentRenderer(true) {
                         Document = this.document
                     };
                     renderer.RenderDocument();

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Collections.ObjectModel;
 using System.Windows.Controls.Ribbon;
+using PowerStudio.Test;
 
 namespace PowerStudio.Util
 {
@@ -27,12 +28,18 @@ namespace PowerStudio.Util
 
         #region Data Binding
         public ObservableCollection<ClsStandardsData> Standards { get; set; }
+
+        /// <summary>
+        /// The test that this control's tab shows; Apply sets its power limit.
+        /// </summary>
+        public ClsLPSTest MainTest { get; set; }
         #endregion
 
         #region Event Handler
         private void stdApplyRibbonButton_Click(object sender, RoutedEventArgs e)
         {
-
+            if (MainTest != null)
+                MainTest.PowerLimit = _Standards.WattsLimit;
         }
         #endregion
 
