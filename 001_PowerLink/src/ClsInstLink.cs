@@ -587,9 +587,9 @@ namespace PowerLink
                 // cannot interleave with the poll and read.
                 PortBusy.WaitOne();
                 
-                // The returned CommStatus is not used here. RunWorkerCompleted acts on
+                // The returned CommStatus is passed to RunWorkerCompleted, which also acts on
                 // LastMeasStatus.
-                GetReadings();
+                e.Result = GetReadings();
             }
             catch (Exception ex)
             {
@@ -1159,7 +1159,15 @@ namespace PowerLink
                     if (group.AmpsRangeIsAutoUp)
                     {
                         group.CurrentRange = 0;
-                        CurrentRangeUp(nGroup);
+                        PortBusy.WaitOne();
+                        try
+                        {
+                            CurrentRangeUp(nGroup);
+                        }
+                        finally
+                        {
+                            PortBusy.ReleaseMutex();
+                        }
                     }
                 }
             }
@@ -1172,8 +1180,9 @@ namespace PowerLink
             }
             ConfigPercentComplete = 100;
             // This copy is what UploadNeeded compares against next time. It includes any enables
-            // that WriteConfig forced on.
-            LastGroupConfig = GroupConfig.DeepCopy();
+            // that WriteConfig forced on. A failed upload keeps the old copy, so the next
+            // PostConfig uploads again.
+            if (status == CommStatus.OK) LastGroupConfig = GroupConfig.DeepCopy();
             ReportCommError(status);
         }
 
@@ -1271,6 +1280,11 @@ namespace PowerLink
                 ReportCommError(CommStatus.READ_ERROR);
                 return;
             }
+            if (e.Result is CommStatus && (CommStatus)e.Result != CommStatus.OK)
+            {
+                ReportCommError((CommStatus)e.Result);
+                return;
+            }
 
             // Only a current overload (alone or with voltage) triggers ranging. The first group
             // with auto-up ranging that can still go up is stepped up, the change is announced and
@@ -1289,7 +1303,15 @@ namespace PowerLink
                     nGroup = groupKVP.Key;
                     if (group.AmpsRangeIsAutoUp)
                     {
-                        range_up = CurrentRangeUp(nGroup);
+                        PortBusy.WaitOne();
+                        try
+                        {
+                            range_up = CurrentRangeUp(nGroup);
+                        }
+                        finally
+                        {
+                            PortBusy.ReleaseMutex();
+                        }
                         if(range_up)
                         {
                             if (AmpsRangeChangedEvent != null) AmpsRangeChangedEvent(sender, e);
