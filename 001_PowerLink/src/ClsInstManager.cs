@@ -204,7 +204,8 @@ namespace PowerLink
                         case HardwareInterfaceType.PXI:
                             break;
                         case HardwareInterfaceType.Tcpip:
-                            ((TcpipSocket)ComLink).Flush(BufferTypes.IOInBuffer, true);
+                            if (ComLink is TcpipSocket)
+                                ((TcpipSocket)ComLink).Flush(BufferTypes.IOInBuffer, true);
                             break;
                         case HardwareInterfaceType.Custom:
                             break;
