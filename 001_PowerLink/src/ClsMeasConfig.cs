@@ -411,10 +411,11 @@ namespace PowerLink
                 // Iterate through list comparing values
                 foreach (KeyValuePair<MeasurementType, ClsMeasInfo> pair in this)
                 {
-                    // The indexer throws KeyNotFoundException if the other set lacks a key held by
-                    // this set, for example when comparing sets built for models with different
-                    // entry lists after the models have already been found to differ.
-                    equal &= pair.Value.Equals(compareTo[pair.Key]);
+                    // A key held by this set but missing from the other set makes the result
+                    // false, for example when comparing sets built for models with different
+                    // entry lists.
+                    ClsMeasInfo other;
+                    equal &= compareTo.TryGetValue(pair.Key, out other) && pair.Value.Equals(other);
                 }
             }
 
