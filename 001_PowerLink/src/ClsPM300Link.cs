@@ -182,45 +182,44 @@ namespace PowerLink
                             ExtractStdResult(kvpChan.Value, kvpRef.Key, ref nPos, resultsArr);
                         }                        
 
-                        // Set the starting positon the harmonic extraction 
-                        // Accounting for two rows of instantaneous values of Wiremax+1 that is Neutral and Gnd/Case
-                        if (ResultsDict[InstChNum.Ch1].MeasResultsDict.ContainsKey(MeasurementType.VHarm))
-                        {
-                            ClsHarmMeasurement harm = (ClsHarmMeasurement)ResultsDict[InstChNum.Ch1].MeasResultsDict[MeasurementType.VHarm].MeasInfo;
-                            if (harm.IsEnabled && !harm.IsComputed)
-                            {
-                                nPos += (2 * Ch);
-                            }
-                        }
-                        if (ResultsDict[InstChNum.Ch1].MeasResultsDict.ContainsKey(MeasurementType.AHarm))
-                        {
-                            ClsHarmMeasurement harm = (ClsHarmMeasurement)ResultsDict[InstChNum.Ch1].MeasResultsDict[MeasurementType.AHarm].MeasInfo;
-                            if (harm.IsEnabled && !harm.IsComputed)
-                            {
-                                nPos += (2 * Ch);
-                            }
-                        }
+                    }
+                }
 
-                        //
-                        // At this point we are at the end of Standard measurements and any instanteous measurments at the start of the
-                        // result line.
-                        //
-                        int n = 0; // where we are in the position of measurement types not channels 
-                        int nHarmPos = nPos;
-                        foreach (KeyValuePair<MeasurementType, ClsResult> kvpHarmRef in ResultsDict[InstChNum.Ch1].MeasResultsDict)
+                // Set the starting positon the harmonic extraction 
+                // Accounting for two rows of instantaneous values of Wiremax+1 that is Neutral and Gnd/Case
+                if (ResultsDict[InstChNum.Ch1].MeasResultsDict.ContainsKey(MeasurementType.VHarm))
+                {
+                    ClsHarmMeasurement harm = (ClsHarmMeasurement)ResultsDict[InstChNum.Ch1].MeasResultsDict[MeasurementType.VHarm].MeasInfo;
+                    if (harm.IsEnabled && !harm.IsComputed)
+                    {
+                        nPos += (2 * Ch);
+                    }
+                }
+                if (ResultsDict[InstChNum.Ch1].MeasResultsDict.ContainsKey(MeasurementType.AHarm))
+                {
+                    ClsHarmMeasurement harm = (ClsHarmMeasurement)ResultsDict[InstChNum.Ch1].MeasResultsDict[MeasurementType.AHarm].MeasInfo;
+                    if (harm.IsEnabled && !harm.IsComputed)
+                    {
+                        nPos += (2 * Ch);
+                    }
+                }
+
+                //
+                // At this point we are at the end of Standard measurements and any instanteous measurments at the start of the
+                // result line.
+                //
+                int nHarmPos = nPos;
+                foreach (KeyValuePair<MeasurementType, ClsResult> kvpHarmRef in ResultsDict[InstChNum.Ch1].MeasResultsDict)
+                {
+                    foreach (KeyValuePair<InstChNum, ClsMeasResults> kvpHarmChan in ResultsDict)
+                    {
+                        ClsResult resHarm = kvpHarmChan.Value.MeasResultsDict[kvpHarmRef.Key];
+
+                        if ((kvpHarmRef.Key == MeasurementType.VHarm || kvpHarmRef.Key == MeasurementType.AHarm) &&
+                            resHarm.MeasInfo.IsEnabled && !resHarm.MeasInfo.IsComputed)
                         {
-                            foreach (KeyValuePair<InstChNum, ClsMeasResults> kvpHarmChan in ResultsDict)
-                            {
-                                nHarmPos += n;
-                                ClsResult resHarm = kvpHarmChan.Value.MeasResultsDict[kvpHarmRef.Key];
+                            ExtractHarmResult(kvpHarmChan.Value, kvpHarmRef.Key, ref nHarmPos, resultsArr);
 
-                                if (resHarm.MeasInfo.IsEnabled && !resHarm.MeasInfo.IsComputed)
-                                {
-                                    ExtractHarmResult(kvpHarmChan.Value, kvpHarmRef.Key, ref nHarmPos, resultsArr);
-
-                                }
-                                n++;
-                            }
                         }
                     }
                 }
