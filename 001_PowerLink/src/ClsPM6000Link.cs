@@ -116,7 +116,7 @@ namespace PowerLink
 
         /// <summary>
         /// The Auto and High entries are labelled 2MHz and 10MHz. WriteConfig maps them to those
-        /// labels except High, which sends the same 1MHz limit as PM6_1MHz.
+        /// labels.
         /// </summary>
         private ClsParam<Filter>[] PM6Filters = new ClsParam<Filter>[]
             {
@@ -370,7 +370,7 @@ namespace PowerLink
                         case Mode.PWM:
                             WriteCmdDirect(":BAL:DIS");
                             WriteCmdDirect(":INT:DIS");
-                            // The PWM case sends no :PWM:ENB. Only the output type is set here.
+                            WriteCmdDirect(":PWM:ENB");
                             WriteCmdDirect(string.Format(":PWM:OUT {0}", 1));  //1= OUTPUT_PICO - fixed
                             break;
 
@@ -442,7 +442,7 @@ namespace PowerLink
                             WriteCmdDirect(":INP:FILT:LPAS 1000000");
                             break;
                         case Filter.HIGH: //10MHz
-                            WriteCmdDirect(":INP:FILT:LPAS 1000000");
+                            WriteCmdDirect(":INP:FILT:LPAS 10000000");
                             break;
                         case Filter.AUTO: //2MHz
                         default:
