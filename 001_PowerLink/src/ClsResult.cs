@@ -140,7 +140,9 @@ namespace PowerLink
         {
             fftwlib.fftwf.free(pin);
             fftwlib.fftwf.free(pout);
+            fftwlock.WaitOne();
             fftwlib.fftwf.destroy_plan(fplan);
+            fftwlock.ReleaseMutex();
         }
         #region HARM_RES
         //The internal results dictionary so we can retrieve individual harmonic results
@@ -229,7 +231,7 @@ namespace PowerLink
                 fftwlib.fftwf.execute(fplan);
                 System.Runtime.InteropServices.Marshal.Copy(pout, poutArr, 0, poutArr.Length);
                 for (k = 0; k < NumSamples; k++)
-                    outWaveform[k] = poutArr[k * 2 + 1] * 1.41421F;
+                    outWaveform[k] = poutArr[k * 2 + 1] * 1.41421F + (float)dc;
             }
             return outWaveform;
         }
