@@ -163,15 +163,16 @@ namespace PowerLink
             double VAF = VrmsF * IrmsF;
             bool bNoiseRequired = true;
 
-            // Each entry is the product of the voltage and current harmonics of the same order.
-            // RealPower is the square root of the summed real parts of each product squared.
+            // Each entry is the voltage harmonic times the conjugate of the current harmonic of
+            // the same order. RealPower is the square root of the summed squares of their real
+            // parts.
             Complex[] PowerHarms = new Complex[100];
             double RealPower = 0;
 
             for (int Cnt = 0; Cnt < 100; Cnt++)
             {
-                PowerHarms[Cnt] = Waves.VoltageWaveform.Harms[Cnt] * Waves.CurrentWaveform.Harms[Cnt];
-                RealPower += (PowerHarms[Cnt] * PowerHarms[Cnt]).Real;
+                PowerHarms[Cnt] = Waves.VoltageWaveform.Harms[Cnt] * Complex.Conjugate(Waves.CurrentWaveform.Harms[Cnt]);
+                RealPower += PowerHarms[Cnt].Real * PowerHarms[Cnt].Real;
             }
             RealPower = Math.Sqrt(RealPower);
 
@@ -291,7 +292,7 @@ namespace PowerLink
                     bNoiseRequired = false;
                     // The angle is recovered from the average PF, and the result is the average
                     // watts times the change in tan φ needed to reach the target PF.
-                    double PFAv = Math.Acos(WHr / VAHr);
+                    double PFAv = Math.Acos(Math.Min(1.0, WHr / VAHr));
                     double PFTarg = Math.Acos(GrpCfg.IntegTargetPF);
                     retVal = (WHr / Hr) * (Math.Tan(PFTarg) - Math.Tan(PFAv));
                     break;
