@@ -485,14 +485,14 @@ namespace PowerLink.Specifications
                 case MeasurementType.Vpkp:
                 case MeasurementType.Vpkn:
                 case MeasurementType.Vpk:
-                    Spec = GetSpecForFequency(null, Freq);
+                    Spec = GetSpecForFequency(VpkSpecsDict, Freq);
                     Unc = Spec.AbsUncertainty(Reading, VrngPk, Freq, 0);  
                     break;
 
                 case MeasurementType.Apkp:
                 case MeasurementType.Apkn:
                 case MeasurementType.Apk:
-                    Spec = GetSpecForFequency(null, Freq);
+                    Spec = GetSpecForFequency(intShunt == Shunt.Internal1A ? ApkInt2SpecsDict : intShunt == Shunt.PA4External ? ApkExtSpecsDict : ApkInt1SpecsDict, Freq);
                     Unc = Spec.AbsUncertainty(Reading, ArngPk, Freq, 0);  
                     break;
 
