@@ -1520,6 +1520,7 @@ namespace PowerStudio.Chart2D
             leftLabelLogSlider.Title = "Amp %";
             AmpHarmSelected = true;
             VoltHarmSelected = false;
+            WattHarmSelected = false;
             InitializedFlag = true;
             StartChart();
             Histogram();
