@@ -249,10 +249,11 @@ namespace PowerStudio.Chart2D
                     case ChartScalingEnum.Log:
                         // In Log mode the getter ignores _Value and reads the slider position back
                         // through Exp, so it follows user dragging and range clamping. In None
-                        // mode it returns the last value set, not the slider position.
+                        // mode it returns the slider position directly.
                         o = Math.Exp(this.LogSlider.Value);
                         break;
                     case ChartScalingEnum.None:
+                        o = this.LogSlider.Value;
                         break;
                 }
                 return o;
