@@ -34,6 +34,7 @@ namespace PowerStudio.Dialogs
             // Static event: this subscription keeps a reference to the window from
             // ClsResultsDatabase until it is removed.
             ClsResultsDatabase.ExportCompleteEvent += ExportFinished;
+            Closed += (s, args) => ClsResultsDatabase.ExportCompleteEvent -= ExportFinished;
 
             // Wait cursor covers the database read in GetSessionList and is reset at the end of
             // the constructor.
