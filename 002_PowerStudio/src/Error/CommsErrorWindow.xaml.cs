@@ -25,8 +25,13 @@ namespace PowerStudio.Error {
         n = PowerLink.CommStatus.ERR_NOT_CONNECTED;
       }
       instrumentTextBlock.Text	= instrument;
-      reasonTextBlock.Text		= ClsCommsError.ErrorDict[n].Reason;
-      suggestionTextBlock.Text	= ClsCommsError.ErrorDict[n].Suggestion;
+      if(!ClsCommsError.ErrorDict.ContainsKey(n)){
+        reasonTextBlock.Text		= n.ToString();
+        suggestionTextBlock.Text	= "";
+      }else{
+        reasonTextBlock.Text		= ClsCommsError.ErrorDict[n].Reason;
+        suggestionTextBlock.Text	= ClsCommsError.ErrorDict[n].Suggestion;
+      }
 
       // Clears any application-wide busy cursor so the buttons look clickable.
       Cursor = Cursors.Arrow;
