@@ -55,6 +55,10 @@ namespace PowerStudio.Error
                 case ClsError.StudioErrorEnum.REPORTS_DATABASE_READ:
                     regenButton.Visibility = Visibility.Visible;
                     break;
+
+                default:
+                    regenButton.Visibility = Visibility.Collapsed;
+                    break;
             }
 
             reasonTextBlock.Text = ClsError.ErrorDict[n].Reason;
@@ -71,7 +75,7 @@ namespace PowerStudio.Error
         /// <param name="suggestion">The suggested action.</param>
         public void DoMsg(string reason, string suggestion)
         {
-
+            regenButton.Visibility = Visibility.Collapsed;
             reasonTextBlock.Text = reason;
             suggestionTextBlock.Text = suggestion;
             Cursor = System.Windows.Input.Cursors.Arrow;
