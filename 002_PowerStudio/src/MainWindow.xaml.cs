@@ -74,6 +74,7 @@ namespace PowerStudio
         
         private bool _FirstRun = true;
         private string _FileName = "";
+        private bool _SaveSucceeded = false;
         private ClsRecents Recents = new ClsRecents();
         private UcSetupTabControlFrame SetupTabControlFrame = new UcSetupTabControlFrame();
 
@@ -631,11 +632,12 @@ namespace PowerStudio
         }
 
         /// <summary>
-        /// ShouldSave and the chart HasChanged flag are cleared whether or not a file was actually
+        /// ShouldSave and the chart HasChanged flag are cleared only when a file was actually
         /// written.
         /// </summary>
         private void Save()
         {
+            _SaveSucceeded = false;
             if (_FileName == "")
             {
                 SaveAs();
@@ -644,10 +646,13 @@ namespace PowerStudio
             {
                 UserSave(_FileName); 
             }
-            ClsGlobal.ShouldSave = false;
+            if (_SaveSucceeded)
+            {
+                ClsGlobal.ShouldSave = false;
 
-            // reset chart tabs HasChanged property
-            MeasureFrame.chartTabControl.HasChanged = false; 
+                // reset chart tabs HasChanged property
+                MeasureFrame.chartTabControl.HasChanged = false; 
+            }
         }
 
         private void SaveAs()
@@ -677,12 +682,14 @@ namespace PowerStudio
             {
                 AppBarCopyForSave();
                 ClsSettingData.WriteXML(this, fileName, MeasureFrame.worksheetPanel.CalcData.CalcFormulaDict, MeasureFrame.worksheetPanel.CalcData.FirstFormulaColumn);
+                _SaveSucceeded = true;
                 Recents.Add(fileName);
                 RecentsToRibbon();
             }
             catch (Exception x)
             {
                 ClsLogger.Error("UserSave", "", x.Message, ClsLogger.Levels.WARN);
+                System.Windows.MessageBox.Show(x.Message, "Project file error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -1411,6 +1418,8 @@ namespace PowerStudio
         {
             ClsGlobal.UploadedOnStartButton = true;
             Upload();
+            if (_UploadFailed)
+                return;
             EnableInstrumentPanels(false);
 
             uploadRibbonButton.IsEnabled = false;
@@ -1665,8 +1674,8 @@ namespace PowerStudio
 
         /// <summary>
         /// Pushes the screen settings to every instrument. Completion is reported through
-        /// ConfigProgressChanged, not here. Any exception is swallowed, so a failed upload leaves
-        /// the status message and progress bar as set so far.
+        /// ConfigProgressChanged, not here. Any exception is logged, the progress bar is hidden
+        /// and the failure is shown in the status message.
         /// </summary>
         private void Upload()
         {
@@ -1676,6 +1685,7 @@ namespace PowerStudio
 
             try
             {
+                _UploadFailed = false;
                 ClsGlobal.ShowStatusMessage("Settings uploading...");
                 stopButton.Visibility = System.Windows.Visibility.Collapsed;
                 ConfigPercentComplete = 0;
@@ -1712,13 +1722,20 @@ namespace PowerStudio
                 MeasureFrame.MeasureFrameUpload();
 
             }
-            catch
+            catch (Exception x)
             {
+                _UploadFailed = true;
+                ClsLogger.Error("MainWindow", "Upload", x.Message, ClsLogger.Levels.WARN);
+                ClsGlobal.HideStatusProgressBar();
+                CancelProgressEvent -= new EventHandler(CancelUploadHandler);
+                ClsGlobal.UploadedOnStartButton = false;
+                ClsGlobal.ShowStatusMessage("Settings upload failed");
             }
 
         }
 
         private readonly object _ConfigLocker = new object(); 
+        private bool _UploadFailed = false;
 
         /// <summary>
         /// Called through the PropertyChanged subscription made in Upload, once per instrument. The
