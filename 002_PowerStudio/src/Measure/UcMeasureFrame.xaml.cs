@@ -425,7 +425,7 @@ namespace PowerStudio.Measure
         {
             // This handler runs on the thread that started the worker, so it can touch the UI
             // directly.
-            ClsError.StudioErrorEnum errorCode = (ClsError.StudioErrorEnum)e.Result;
+            ClsError.StudioErrorEnum errorCode = e.Error != null ? ClsError.StudioErrorEnum.UNKNOWN_ERROR : (ClsError.StudioErrorEnum)e.Result;
             if (errorCode != ClsError.StudioErrorEnum.OK)
             {
                 ClsGlobal.aErrorWindow.DoMsg(errorCode);
