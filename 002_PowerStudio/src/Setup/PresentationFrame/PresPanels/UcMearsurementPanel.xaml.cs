@@ -253,7 +253,7 @@ namespace PowerStudio.Setup.PresentationFrame.PresPanels
     /// Holds a grid row, column and visibility for one measurement entry. Each setter raises
     /// PropertyChanged, even when the value is unchanged.
     /// </summary>
-    public class ClsMeasSetup
+    public class ClsMeasSetup : INotifyPropertyChanged
     {
         private int _Row;
         private int _Col;
