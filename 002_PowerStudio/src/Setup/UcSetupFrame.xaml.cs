@@ -54,6 +54,11 @@ namespace PowerStudio.Setup
 
             // FILL THE SET UP PANELS
 	        //ADD MODES AND FILTERS
+            foreach (var item in PresentationFrameDict)
+            {
+                item.Value.modePanel.modeComboBox.Items.Clear();
+                item.Value.modePanel.filterComboBox.Items.Clear();
+            }
             foreach (ClsParam<Mode> m in instrument.PMConnection.PMxxxx.Modes)
             {
                 foreach (var item in PresentationFrameDict)
