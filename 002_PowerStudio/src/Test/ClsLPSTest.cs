@@ -571,9 +571,11 @@ namespace PowerStudio.Test
 
                 // The collection is changed through the test frame's dispatcher, so it is modified
                 // on that frame's thread.
-                LPSReadings.AppendAsync(TestFrame.Dispatcher, newPoint);
-           
-                TestResults.UpdateValues();
+                TestFrame.Dispatcher.Invoke(new Action(() =>
+                {
+                    LPSReadings.Collection.Add(newPoint);
+                    TestResults.UpdateValues();
+                }));
 
                 // Stops once the minimum time has passed and the stability display is not flagged
                 // unstable, or unconditionally once past MaxTestTime.
