@@ -746,6 +746,7 @@ namespace PowerStudio.UserData
 			{
 				if (app.ID != MeasurementAppID.AppDefault)
 				{
+					_MeasureAppID = app.ID;
 					ClsLogger.Log(
 						"Applying new measure application: " + ClsMeasurementApp.AppName(app.ID),
 						ClsLogger.Levels.DEBUG);
