@@ -399,9 +399,11 @@ namespace PowerStudio.UserData
 														// Percentage of the fundamental, e.g. 2.3 V on a 230
 														// V fundamental gives 1.0 %. Min and max are divided
 														// by the fundamental's own min and max.
-														xt = xt / xharms[1].MagAvg * 100.0;
-														xmn = xmn / xharms[1].MagMin * 100.0;
-														xmx = xmx / xharms[1].MagMax * 100.0;
+														if (xharms != null) {
+															xt = xt / xharms[1].MagAvg * 100.0;
+															xmn = xmn / xharms[1].MagMin * 100.0;
+															xmx = xmx / xharms[1].MagMax * 100.0;
+														}
 													}
 
 													// Only volt and amp harmonics go to the results
