@@ -294,8 +294,8 @@ namespace PowerStudio.Util
 				var PowerLimit = limits.Where(x => x.Attribute("Name").Value == "PowerLimit");
 
 				// Each selected Class must hold a Limit named PowerLimit with a Value attribute.
-				// The value is parsed with the current culture.
-				WattsLimit = Convert.ToDouble(PowerLimit.FirstOrDefault().Attribute("Value").Value);
+				// The value is parsed with the invariant culture.
+				WattsLimit = Convert.ToDouble(PowerLimit.FirstOrDefault().Attribute("Value").Value, System.Globalization.CultureInfo.InvariantCulture);
 				}
 			}
 		#endregion constructors
