@@ -330,9 +330,9 @@ namespace PowerStudio.Wizard
 					break;
 					}
 				}
-			// When no range is large enough, selection becomes ranges.Count.
+			// When no range is large enough, selection becomes the largest range.
 			if (selection == -1)
-				selection = ranges.Count;
+				selection = ranges.Count - 1;
 
 			_StandbyApp.Groups.SetCurrentRange(selection, grp);
 			}
