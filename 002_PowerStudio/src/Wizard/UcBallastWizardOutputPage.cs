@@ -214,6 +214,8 @@ namespace PowerStudio.Wizard
             WithoutFilamentRadioButton.Checked -= WithoutFilamentRadioButton_Checked;
             WithFilamentRadioButton.Checked    -= WithFilamentRadioButton_Checked;
 
+            _PeakOutputCurrent = myWizard.PeakOutputCurrent;
+            _BallastFreq = myWizard.BallastModeFrequency;
             PeakCurrentTextBox.Text = myWizard.PeakOutputCurrent.ToString( "0.0" );
             BallastFreqTextBox.Text = myWizard.BallastModeFrequency.ToString( "0.0" );
             WithoutFilamentRadioButton.IsChecked = ! myWizard.TubeWithFilaments;
@@ -265,7 +267,6 @@ namespace PowerStudio.Wizard
         private void UpdateWizard()
         {
             myWizard.PeakOutputCurrent    = _PeakOutputCurrent;
-            double d                      = Double.Parse(BallastFreqTextBox.Text);
             myWizard.BallastModeFrequency = (int)_BallastFreq;
             // If neither button is checked, TubeWithFilaments is unchanged. The tube count below
             // follows the same rule.
