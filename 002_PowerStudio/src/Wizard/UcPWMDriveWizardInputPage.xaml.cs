@@ -127,6 +127,7 @@ namespace PowerStudio.Wizard
         #region Functions
         private void UpdatePage()
         {
+            _PeakInputCurrent = myWizard.PeakInputCurrent;
             PeakCurrentTextBox.Text = myWizard.PeakInputCurrent.ToString("0.0");
             // With four or more channels, the input phase choice is shown only when the output is
             // three phase; InputIs3Phase is left as it is.
