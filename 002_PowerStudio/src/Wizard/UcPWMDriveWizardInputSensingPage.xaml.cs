@@ -185,6 +185,9 @@ namespace PowerStudio.Wizard
             PWMInputSensingCT.Checked -= this.PWMInputSensingCT_Checked;
             PWMInputSensingEXT.Checked -= this.PWMInputSensingEXT_Checked;
 
+            _InputCTPriCurrent = (int)Math.Round(myWizard.InputCurrentScaling * _InputCTSecCurrent);
+            _InputExtScaling = 1 / myWizard.InputExtShuntScaling;
+
             InputCTPriCurrentTextBox.Text = myWizard.InputCurrentScaling.ToString("0");
 
             InputEXTScalingTextBox.Text = (1 / myWizard.InputExtShuntScaling).ToString("0.0##");
