@@ -126,7 +126,8 @@ namespace PowerStudio.Wizard
         #region Functions
         private void UpdatePage()
         {
-            PeakCurrentTextBox.Text = myWizard.PeakOutputCurrent.ToString("0.0");
+            _PeakOutputCurrent = myWizard.PeakOutputCurrent;
+            PeakCurrentTextBox.Text = _PeakOutputCurrent.ToString("0.0");
             // The phase choice depends on fitted channels. With four or more, a three-phase input
             // forces a three-phase output and hides the choice.
             if (myWizard.Instrument.PMIdentity.FittedChannels.Count >= 4)
