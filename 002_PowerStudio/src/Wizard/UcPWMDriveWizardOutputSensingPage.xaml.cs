@@ -204,7 +204,11 @@ namespace PowerStudio.Wizard
         {
             // Update the page contorls.
             if (PWMDriveOutputSensingPage.IsVisible)
+            {
+                _OutputCTPriCurrent = Convert.ToInt32(myWizard.OutputCurrentScaling);
+                _OutputExtScaling = 1.0 / myWizard.OutputExtShuntScaling;
                 UpdatePage();
+            }
             else
             {
                 // Update the wizard with the current settings.
