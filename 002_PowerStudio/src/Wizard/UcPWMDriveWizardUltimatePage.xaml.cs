@@ -65,6 +65,7 @@ namespace PowerStudio.Wizard
             }
             if (myWizard.OutputSensing != ClsPWMDriveWizard.SensingConfiguration.NoSensing)
             {
+                ConnTable.Visibility = Visibility.Visible;
                 if (myWizard.OutputIs3Phase)
                 {
                     ConnTable.AddToRight("A" + curT++, UcConnTable.GetText(myWizard.OutputSensing, myWizard.InstrumentType, myWizard.OutputGroupIsUsing1AShunt));
@@ -77,9 +78,8 @@ namespace PowerStudio.Wizard
             }
             else
             {
-                // The table is collapsed whenever output sensing is off, and this page never makes
-                // it visible again.
-                ConnTable.Visibility = Visibility.Collapsed;
+                // The table is collapsed only when neither input nor output sensing adds a row.
+                ConnTable.Visibility = curT > 1 ? Visibility.Visible : Visibility.Collapsed;
             }
 
         }
