@@ -181,7 +181,8 @@ namespace PowerStudio.Wizard
         private void UpdatePage()
         {
             // Update the values on screen
-            PeakCurrentTextBox.Text = myWizard.PeakCurrent.ToString("0.0");
+            _PeakCurrent = myWizard.PeakCurrent;
+            PeakCurrentTextBox.Text = _PeakCurrent.ToString("0.0");
             OperCycleTimeTextBox.Text = _OperCycleTime.ToString();
 
             // Hidden rather than Collapsed keeps the row's space in the layout, so the page does
