@@ -55,7 +55,8 @@ namespace PowerStudio.Worksheet
 
                 if (presenter == null)
                 {
-                    this.ScrollIntoView(row, this.Columns[column]);
+                    this.ScrollIntoView(row.Item, this.Columns[column]);
+                    this.UpdateLayout();
                     presenter = GetVisualChild<DataGridCellsPresenter>(row);
                 }
 
