@@ -399,7 +399,7 @@ namespace PowerStudio.Worksheet
             foreach (KeyValuePair<string, ClsUnit> unit in UnitDict)
             {
                 unit.Value.IsUsed = false;
-                unit.Value.Idx = 0;
+                unit.Value.Idx = -1;
             }
         }
         #endregion
