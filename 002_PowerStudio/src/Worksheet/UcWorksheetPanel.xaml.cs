@@ -288,7 +288,7 @@ namespace PowerStudio.Worksheet
                     dep = System.Windows.Media.VisualTreeHelper.GetParent(dep);
                 }
 
-                if (dep == null)
+                if ((dep == null) || (dep == currentCell))
                     return;
 
                 if (dep is DataGridCell)
