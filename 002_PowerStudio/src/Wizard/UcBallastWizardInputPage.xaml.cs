@@ -110,6 +110,7 @@ namespace PowerStudio.Wizard
         private void UpdatePage()
         {
           // Shows one decimal, so 12.34 displays as "12.3" while the unrounded value is kept.
+          _PeakInputCurrent = myWizard.PeakInputCurrent;
           PeakCurrentTextBox.Text = myWizard.PeakInputCurrent.ToString("0.0");
           // refresh schematic image
           String s = "/Images/Wizard/" + myWizard.SchematicName();

@@ -152,6 +152,7 @@ namespace PowerStudio.Wizard
         /// </summary>
         private void UpdatePage()
         {
+            _PeakCurrent = myWizard.PeakCurrent;
             PeakCurrentTextBox.Text = myWizard.PeakCurrent.ToString( "0.0" );
 
             int channels = myWizard.Instrument.PMIdentity.FittedChannels.Count;

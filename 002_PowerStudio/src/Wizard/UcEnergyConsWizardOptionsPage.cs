@@ -151,10 +151,10 @@ namespace PowerStudio.Wizard
 
             PFCompensationYesRadioButton.IsChecked = myWizard.CVARsRequested;
             NoPFCompensationRadioButton.IsChecked  = ! myWizard.CVARsRequested;
+            _TargetPF = myWizard.TargetPF;
             if ( myWizard.CVARsRequested )
             {
-                // The box is refilled from the wizard's value, which the TargetPF setter keeps
-                // equal to _TargetPF.
+                // The box is refilled from the wizard's value, which _TargetPF now holds.
                 TargetPFTextBox.Text = myWizard.TargetPF.ToString( "0.0" );
                 TargetPFVisible      = Visibility.Visible;
             }

@@ -109,6 +109,7 @@ namespace PowerStudio.Wizard
 
         private void UpdatePage()
         {
+            _PeakInputCurrent = myWizard.PeakInputCurrent;
             PeakCurrentTextBox.Text = myWizard.PeakInputCurrent.ToString("0.0");
 
             string s = "/Images/Wizard/" + myWizard.SchematicName();

@@ -114,6 +114,7 @@ namespace PowerStudio.Wizard
         private void UpdatePage()
         {
             // Update controls
+            _PeakOutputCurrent = myWizard.PeakOutputCurrent;
             PeakCurrentTextBox.Text = myWizard.PeakOutputCurrent.ToString("0.0");
 
             // Update schematic
