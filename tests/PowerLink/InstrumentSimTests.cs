@@ -152,6 +152,14 @@ namespace PowerStudio.Tests.PowerLink
             Assert.True(error.Wait(Wait));
             Assert.Equal(CommStatus.POLL_ERROR, link.LastCommStatus);
             Assert.Equal(MeasStatus.COM_ERROR, link.LastMeasStatus);
+
+            // An upload that fails is not taken as done, so the next PostConfig sends it again.
+            var configured = new ManualResetEventSlim();
+            link.ConfigCompleteEvent += (s, e) => configured.Set();
+            link.PostConfig();
+            Assert.True(configured.Wait(Wait));
+            Assert.Equal(CommStatus.WRITE_ERROR, link.LastCommStatus);
+            Assert.True(link.UploadNeeded);
         }
 
         [Fact]

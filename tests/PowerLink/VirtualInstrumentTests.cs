@@ -114,6 +114,9 @@ namespace PowerStudio.Tests.PowerLink
             Assert.InRange(wave.Max(), 315f, 335f);
             Assert.InRange(wave.Min(), -335f, -315f);
             Assert.Equal(2, Enumerable.Range(0, 1024).Count(i => Math.Sign(wave[i]) != Math.Sign(wave[(i + 1) % 1024])));
+            // A DC component lifts the whole waveform.
+            float[] lifted = link.GetHarmonicWaveform(MeasurementType.VHarm, 10, InstChNum.Ch1);
+            Assert.InRange(lifted.Max() - wave.Max(), 9.99f, 10.01f);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using PowerLink;
@@ -132,6 +133,17 @@ namespace PowerStudio.Tests.Studio
             standards.AuthorityName = standards.Authorities[1];
             Assert.Equal(standards.Classes[0], standards.ClassName);
             Assert.Equal(8.0, standards.WattsLimit);
+            // The data's limits are written with a decimal point, whatever culture the program runs in.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(0.5, new ClsStandardsData(file).WattsLimit);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
             File.Delete(file);
         }
 
