@@ -598,7 +598,7 @@ namespace PowerLink
         {
             // Assumes InstChNum values are consecutive integers. For example, Ch2 with 1P3W wiring
             // gives 2 + (2 - 1) = Ch3.
-            get { return (InstChNum)((Int32)this.FirstChanNumInGroup + ((Int32)this.NumChansInGroup - 1)); }
+            get { return (InstChNum)((Int32)this.FirstChanNumInGroup + (this.NumChansInGroup - 1)); }
         }
         /// <summary>
         /// Gets whether the current range is auto

@@ -1017,7 +1017,7 @@ namespace PowerLink
                                     break;
                                 default:
 
-                                    dummy = (ClsResult)Meas.Value;
+                                    dummy = Meas.Value;
                                     if (dummy.MeasInfo.IsEnabled && !dummy.MeasInfo.IsComputed)
                                     {
                                         ExtractStdResult(Channel.Value, Meas.Key, ref nPos, Res);

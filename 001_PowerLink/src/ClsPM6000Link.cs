@@ -636,7 +636,7 @@ namespace PowerLink
                     int timeOut = ComTimout;
                     if (numChannels > 1) timeOut = ComTimout * numChannels;
 
-                    if (timeOut != ((Session)ComLink).Timeout) ((Session)ComLink).Timeout = timeOut;
+                    if (timeOut != ComLink.Timeout) ComLink.Timeout = timeOut;
                 }
 
                 //Test showed that "SYSTEM:BRD?" and ":BRD:ALL?" return complete strings: scalars and harmonics.

@@ -39,9 +39,7 @@ namespace PowerStudio
 
         private void TimerResource()
         {
-            System.Timers.Timer t;
-            t = (System.Timers.Timer)MsgTimer;
-            t.Stop();
+            MsgTimer.Stop();
             ClsGlobal.ShowStatusMessage("Ready");
         }
     }

@@ -1330,7 +1330,7 @@ namespace PowerStudio
                     db.SessionSet.Add(sess);
                     db.SaveChanges();
                     var uid = from ses in db.SessionSet where ses.StartTime == sess.StartTime select ses;
-                    ThisSessionId = (long)uid.FirstOrDefault().Id;
+                    ThisSessionId = uid.FirstOrDefault().Id;
                 }
             }
             catch (Exception ex)

@@ -1352,7 +1352,7 @@ namespace PowerStudio
                     {
                         if (kvp.Value.presentationFrame != null)
                         {
-                            UcPresentationFrame ucb = kvp.Value.presentationFrame as UcPresentationFrame;
+                            UcPresentationFrame ucb = kvp.Value.presentationFrame;
                             ucb.modePanel.IsEnabled = enable;
                             ucb.currentPanel.IsEnabled = enable;
                             ucb.voltagePanel.IsEnabled = enable;
@@ -1360,7 +1360,7 @@ namespace PowerStudio
                             ucb.mearsurementPanel.measurementSelectionsLabel.IsEnabled = enable;
                         }
                     }
-                    UcSetupFrame utif = instrument.SetUpFrame as UcSetupFrame;
+                    UcSetupFrame utif = instrument.SetUpFrame;
                     if (enable)
                     {
                         utif.applicationBar.EnableAll();

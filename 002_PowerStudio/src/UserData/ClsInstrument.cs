@@ -221,10 +221,10 @@ namespace PowerStudio.UserData
 		public ClsInstrument(ClsPMIdentity ident, bool isMeasured)
 		{
 			PMIdentity = ident;
-			Name = (string) ident.InstrumentName;
-			Serial = (string) ident.SerialNum;
-			Firmware = (string) ident.FirmwareVer;
-			ConnectionName = (string) ident.ConnectionName;
+			Name = ident.InstrumentName;
+			Serial = ident.SerialNum;
+			Firmware = ident.FirmwareVer;
+			ConnectionName = ident.ConnectionName;
 			// Takes the last four characters of the serial. A serial shorter than four characters
 			// makes Substring throw, and the instrument is not created.
 			Abrv = ident.SerialNum.Substring(ident.SerialNum.Length - 4, 4);

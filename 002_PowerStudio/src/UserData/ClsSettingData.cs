@@ -414,7 +414,7 @@ namespace PowerStudio.UserData
 
 
 
-                                writer.WriteAttributeString("VoltRange", ((int)channel.Value.ChannelSetting.VoltRange).ToString());
+                                writer.WriteAttributeString("VoltRange", channel.Value.ChannelSetting.VoltRange.ToString());
 
                                 writer.WriteAttributeString("VoltScaling", ((double)channel.Value.ChannelSetting.VoltScaling).ToString());
 
@@ -424,9 +424,9 @@ namespace PowerStudio.UserData
 
                                 //**********
 
-                                writer.WriteAttributeString("AmpRange", ((int)channel.Value.ChannelSetting.AmpRange).ToString());
+                                writer.WriteAttributeString("AmpRange", channel.Value.ChannelSetting.AmpRange.ToString());
 
-                                writer.WriteAttributeString("AmpsAutoUp", ((bool)channel.Value.ChannelSetting.AmpsAutoUp).ToString());
+                                writer.WriteAttributeString("AmpsAutoUp", channel.Value.ChannelSetting.AmpsAutoUp.ToString());
 
                                 writer.WriteAttributeString("AmpScaling", ((double)channel.Value.ChannelSetting.AmpScaling).ToString());
 
@@ -440,7 +440,7 @@ namespace PowerStudio.UserData
 
                                 //************************
 
-                                writer.WriteAttributeString("BallastModeFreq", ((int)channel.Value.ChannelSetting.BallastModeFreq).ToString());
+                                writer.WriteAttributeString("BallastModeFreq", channel.Value.ChannelSetting.BallastModeFreq.ToString());
 
 
 
@@ -448,7 +448,7 @@ namespace PowerStudio.UserData
 
                                 //***********
 
-                                writer.WriteAttributeString("StandbyIntegPeriod", ((int)channel.Value.ChannelSetting.StandbyIntegPeriod).ToString());
+                                writer.WriteAttributeString("StandbyIntegPeriod", channel.Value.ChannelSetting.StandbyIntegPeriod.ToString());
 
                                 writer.WriteAttributeString("IntegStartMethod", ((int)channel.Value.ChannelSetting.IntegStartMethod).ToString());
 
@@ -460,7 +460,7 @@ namespace PowerStudio.UserData
 
                                 //***********
 
-                                writer.WriteAttributeString("SumResultsEnabled", ((bool)channel.Value.ChannelSetting.SumResultsEnabled).ToString());
+                                writer.WriteAttributeString("SumResultsEnabled", channel.Value.ChannelSetting.SumResultsEnabled.ToString());
 
 
 
@@ -490,63 +490,63 @@ namespace PowerStudio.UserData
 
                                 //******************
 
-                                writer.WriteAttributeString("Vrms", ((bool)channel.Value.MeasureSetting.Vrms).ToString());
+                                writer.WriteAttributeString("Vrms", channel.Value.MeasureSetting.Vrms.ToString());
 
-                                writer.WriteAttributeString("Arms", ((bool)channel.Value.MeasureSetting.Arms).ToString());
+                                writer.WriteAttributeString("Arms", channel.Value.MeasureSetting.Arms.ToString());
 
-                                writer.WriteAttributeString("Watts", ((bool)channel.Value.MeasureSetting.Watts).ToString());
+                                writer.WriteAttributeString("Watts", channel.Value.MeasureSetting.Watts.ToString());
 
-                                writer.WriteAttributeString("VA", ((bool)channel.Value.MeasureSetting.VA).ToString());
+                                writer.WriteAttributeString("VA", channel.Value.MeasureSetting.VA.ToString());
 
-                                writer.WriteAttributeString("Var", ((bool)channel.Value.MeasureSetting.VAr).ToString());
+                                writer.WriteAttributeString("Var", channel.Value.MeasureSetting.VAr.ToString());
 
-                                writer.WriteAttributeString("Freq", ((bool)channel.Value.MeasureSetting.Freq).ToString());
+                                writer.WriteAttributeString("Freq", channel.Value.MeasureSetting.Freq.ToString());
 
-                                writer.WriteAttributeString("PF", ((bool)channel.Value.MeasureSetting.PF).ToString());
+                                writer.WriteAttributeString("PF", channel.Value.MeasureSetting.PF.ToString());
 
-                                writer.WriteAttributeString("Vpkp", ((bool)channel.Value.MeasureSetting.Vpkp).ToString());
+                                writer.WriteAttributeString("Vpkp", channel.Value.MeasureSetting.Vpkp.ToString());
 
-                                writer.WriteAttributeString("Vpkn", ((bool)channel.Value.MeasureSetting.Vpkn).ToString());
+                                writer.WriteAttributeString("Vpkn", channel.Value.MeasureSetting.Vpkn.ToString());
 
-                                writer.WriteAttributeString("Apkp", ((bool)channel.Value.MeasureSetting.Apkp).ToString());
+                                writer.WriteAttributeString("Apkp", channel.Value.MeasureSetting.Apkp.ToString());
 
-                                writer.WriteAttributeString("Apkn", ((bool)channel.Value.MeasureSetting.Apkn).ToString());
+                                writer.WriteAttributeString("Apkn", channel.Value.MeasureSetting.Apkn.ToString());
 
-                                writer.WriteAttributeString("Vpk", ((bool)channel.Value.MeasureSetting.Vpk).ToString());
+                                writer.WriteAttributeString("Vpk", channel.Value.MeasureSetting.Vpk.ToString());
 
-                                writer.WriteAttributeString("Apk", ((bool)channel.Value.MeasureSetting.Apk).ToString());
+                                writer.WriteAttributeString("Apk", channel.Value.MeasureSetting.Apk.ToString());
 
-                                writer.WriteAttributeString("Vdc", ((bool)channel.Value.MeasureSetting.Vdc).ToString());
+                                writer.WriteAttributeString("Vdc", channel.Value.MeasureSetting.Vdc.ToString());
 
-                                writer.WriteAttributeString("Adc", ((bool)channel.Value.MeasureSetting.Adc).ToString());
+                                writer.WriteAttributeString("Adc", channel.Value.MeasureSetting.Adc.ToString());
 
-                                writer.WriteAttributeString("Vcf", ((bool)channel.Value.MeasureSetting.Vcf).ToString());
+                                writer.WriteAttributeString("Vcf", channel.Value.MeasureSetting.Vcf.ToString());
 
-                                writer.WriteAttributeString("Acf", ((bool)channel.Value.MeasureSetting.Acf).ToString());
+                                writer.WriteAttributeString("Acf", channel.Value.MeasureSetting.Acf.ToString());
 
                                 // This "Z" is a measurement flag; the "Z" on Formulae is the first
                                 // column count, and the reader tells them apart only by element
                                 // name.
-                                writer.WriteAttributeString("Z", ((bool)channel.Value.MeasureSetting.Z).ToString());
+                                writer.WriteAttributeString("Z", channel.Value.MeasureSetting.Z.ToString());
 
-                                writer.WriteAttributeString("R", ((bool)channel.Value.MeasureSetting.R).ToString());
+                                writer.WriteAttributeString("R", channel.Value.MeasureSetting.R.ToString());
 
-                                writer.WriteAttributeString("X", ((bool)channel.Value.MeasureSetting.X).ToString());
+                                writer.WriteAttributeString("X", channel.Value.MeasureSetting.X.ToString());
 
-                                writer.WriteAttributeString("VThd", ((bool)channel.Value.MeasureSetting.VThd).ToString());
+                                writer.WriteAttributeString("VThd", channel.Value.MeasureSetting.VThd.ToString());
 
-                                writer.WriteAttributeString("AThd", ((bool)channel.Value.MeasureSetting.AThd).ToString());
+                                writer.WriteAttributeString("AThd", channel.Value.MeasureSetting.AThd.ToString());
 
-                                writer.WriteAttributeString("ThdSeq", ((int)channel.Value.MeasureSetting.ThdSeq).ToString());
+                                writer.WriteAttributeString("ThdSeq", channel.Value.MeasureSetting.ThdSeq.ToString());
 
-                                writer.WriteAttributeString("ThdRange", ((int)channel.Value.MeasureSetting.ThdRange).ToString());
+                                writer.WriteAttributeString("ThdRange", channel.Value.MeasureSetting.ThdRange.ToString());
 
 
 
                                 // Saved under the name ThdHz; ReadXML passes this value as the
                                 // ThdHz argument, and in fundamental mode also as the reference.
-                                writer.WriteAttributeString("ThdHz", ((int)channel.Value.MeasureSetting.ThdRef).ToString());
-                                writer.WriteAttributeString("ThdDc", ((int)channel.Value.MeasureSetting.ThdDc).ToString());
+                                writer.WriteAttributeString("ThdHz", channel.Value.MeasureSetting.ThdRef.ToString());
+                                writer.WriteAttributeString("ThdDc", channel.Value.MeasureSetting.ThdDc.ToString());
 
 
 
@@ -554,13 +554,13 @@ namespace PowerStudio.UserData
 
 
 
-                                writer.WriteAttributeString("Vdf", ((bool)channel.Value.MeasureSetting.Vdf).ToString());
+                                writer.WriteAttributeString("Vdf", channel.Value.MeasureSetting.Vdf.ToString());
 
-                                writer.WriteAttributeString("Adf", ((bool)channel.Value.MeasureSetting.Adf).ToString());
+                                writer.WriteAttributeString("Adf", channel.Value.MeasureSetting.Adf.ToString());
 
                                 // ReadXML loads this as the distortion-factor reference whenever
                                 // ThdFml is not 1.
-                                writer.WriteAttributeString("DfRef", ((int)channel.Value.MeasureSetting.DfRef).ToString());
+                                writer.WriteAttributeString("DfRef", channel.Value.MeasureSetting.DfRef.ToString());
 
 
 
@@ -568,25 +568,25 @@ namespace PowerStudio.UserData
 
                                 //******************
 
-                                writer.WriteAttributeString("Vrmn", ((bool)channel.Value.MeasureSetting.Vrmn).ToString());
+                                writer.WriteAttributeString("Vrmn", channel.Value.MeasureSetting.Vrmn.ToString());
 
-                                writer.WriteAttributeString("Armn", ((bool)channel.Value.MeasureSetting.Armn).ToString());
+                                writer.WriteAttributeString("Armn", channel.Value.MeasureSetting.Armn.ToString());
 
-                                writer.WriteAttributeString("Vf", ((bool)channel.Value.MeasureSetting.Vf).ToString());
+                                writer.WriteAttributeString("Vf", channel.Value.MeasureSetting.Vf.ToString());
 
-                                writer.WriteAttributeString("Af", ((bool)channel.Value.MeasureSetting.Af).ToString());
+                                writer.WriteAttributeString("Af", channel.Value.MeasureSetting.Af.ToString());
 
-                                writer.WriteAttributeString("Wf", ((bool)channel.Value.MeasureSetting.Wf).ToString());
+                                writer.WriteAttributeString("Wf", channel.Value.MeasureSetting.Wf.ToString());
 
-                                writer.WriteAttributeString("VAf", ((bool)channel.Value.MeasureSetting.VAf).ToString());
+                                writer.WriteAttributeString("VAf", channel.Value.MeasureSetting.VAf.ToString());
 
-                                writer.WriteAttributeString("VArf", ((bool)channel.Value.MeasureSetting.VArf).ToString());
+                                writer.WriteAttributeString("VArf", channel.Value.MeasureSetting.VArf.ToString());
 
-                                writer.WriteAttributeString("PFf", ((bool)channel.Value.MeasureSetting.PFf).ToString());
+                                writer.WriteAttributeString("PFf", channel.Value.MeasureSetting.PFf.ToString());
 
-                                writer.WriteAttributeString("Vrmnf", ((bool)channel.Value.MeasureSetting.Vrmnf).ToString());
+                                writer.WriteAttributeString("Vrmnf", channel.Value.MeasureSetting.Vrmnf.ToString());
 
-                                writer.WriteAttributeString("Armnf", ((bool)channel.Value.MeasureSetting.Armnf).ToString());
+                                writer.WriteAttributeString("Armnf", channel.Value.MeasureSetting.Armnf.ToString());
 
 
 
@@ -594,7 +594,7 @@ namespace PowerStudio.UserData
 
                                 //***************
 
-                                writer.WriteAttributeString("Hr", ((bool)channel.Value.MeasureSetting.Hr).ToString());
+                                writer.WriteAttributeString("Hr", channel.Value.MeasureSetting.Hr.ToString());
 
 
 
@@ -602,13 +602,13 @@ namespace PowerStudio.UserData
 
                                 //*************
 
-                                writer.WriteAttributeString("WHr", ((bool)channel.Value.MeasureSetting.WHr).ToString());
+                                writer.WriteAttributeString("WHr", channel.Value.MeasureSetting.WHr.ToString());
 
-                                writer.WriteAttributeString("VAHr", ((bool)channel.Value.MeasureSetting.VAHr).ToString());
+                                writer.WriteAttributeString("VAHr", channel.Value.MeasureSetting.VAHr.ToString());
 
-                                writer.WriteAttributeString("VArHr", ((bool)channel.Value.MeasureSetting.VArHr).ToString());
+                                writer.WriteAttributeString("VArHr", channel.Value.MeasureSetting.VArHr.ToString());
 
-                                writer.WriteAttributeString("AHr", ((bool)channel.Value.MeasureSetting.AHr).ToString());
+                                writer.WriteAttributeString("AHr", channel.Value.MeasureSetting.AHr.ToString());
 
 
 
@@ -616,11 +616,11 @@ namespace PowerStudio.UserData
 
                                 //***********
 
-                                writer.WriteAttributeString("Wav", ((bool)channel.Value.MeasureSetting.Wav).ToString());
+                                writer.WriteAttributeString("Wav", channel.Value.MeasureSetting.Wav.ToString());
 
-                                writer.WriteAttributeString("PFav", ((bool)channel.Value.MeasureSetting.PFav).ToString());
+                                writer.WriteAttributeString("PFav", channel.Value.MeasureSetting.PFav.ToString());
 
-                                writer.WriteAttributeString("CVAr", ((bool)channel.Value.MeasureSetting.CVAr).ToString());
+                                writer.WriteAttributeString("CVAr", channel.Value.MeasureSetting.CVAr.ToString());
 
 
 
@@ -628,9 +628,9 @@ namespace PowerStudio.UserData
 
                                 //************************************
 
-                                writer.WriteAttributeString("VAHf", ((bool)channel.Value.MeasureSetting.VAHf).ToString());
+                                writer.WriteAttributeString("VAHf", channel.Value.MeasureSetting.VAHf.ToString());
 
-                                writer.WriteAttributeString("VArHf", ((bool)channel.Value.MeasureSetting.VArHf).ToString());
+                                writer.WriteAttributeString("VArHf", channel.Value.MeasureSetting.VArHf.ToString());
 
 
 
@@ -638,33 +638,33 @@ namespace PowerStudio.UserData
 
                                 //******************
 
-                                writer.WriteAttributeString("VoltHarm", ((bool)channel.Value.MeasureSetting.VoltHarm).ToString());
+                                writer.WriteAttributeString("VoltHarm", channel.Value.MeasureSetting.VoltHarm.ToString());
 
-                                writer.WriteAttributeString("VoltSeq", ((int)channel.Value.MeasureSetting.VoltSeq).ToString());
+                                writer.WriteAttributeString("VoltSeq", channel.Value.MeasureSetting.VoltSeq.ToString());
 
-                                writer.WriteAttributeString("VoltRange", ((int)channel.Value.MeasureSetting.VoltRange).ToString());
+                                writer.WriteAttributeString("VoltRange", channel.Value.MeasureSetting.VoltRange.ToString());
 
-                                writer.WriteAttributeString("VoltFormat", ((int)channel.Value.MeasureSetting.VoltFormat).ToString());
-
-
-
-                                writer.WriteAttributeString("AmpHarm", ((bool)channel.Value.MeasureSetting.AmpHarm).ToString());
-
-                                writer.WriteAttributeString("AmpSeq", ((int)channel.Value.MeasureSetting.AmpSeq).ToString());
-
-                                writer.WriteAttributeString("AmpRange", ((int)channel.Value.MeasureSetting.AmpRange).ToString());
-
-                                writer.WriteAttributeString("AmpFormat", ((int)channel.Value.MeasureSetting.AmpFormat).ToString());
+                                writer.WriteAttributeString("VoltFormat", channel.Value.MeasureSetting.VoltFormat.ToString());
 
 
 
-                                writer.WriteAttributeString("WattHarm", ((bool)channel.Value.MeasureSetting.WattHarm).ToString());
+                                writer.WriteAttributeString("AmpHarm", channel.Value.MeasureSetting.AmpHarm.ToString());
 
-                                writer.WriteAttributeString("WattSeq", ((int)channel.Value.MeasureSetting.WattSeq).ToString());
+                                writer.WriteAttributeString("AmpSeq", channel.Value.MeasureSetting.AmpSeq.ToString());
 
-                                writer.WriteAttributeString("WattRange", ((int)channel.Value.MeasureSetting.WattRange).ToString());
+                                writer.WriteAttributeString("AmpRange", channel.Value.MeasureSetting.AmpRange.ToString());
 
-                                writer.WriteAttributeString("WattFormat", ((int)channel.Value.MeasureSetting.WattFormat).ToString());
+                                writer.WriteAttributeString("AmpFormat", channel.Value.MeasureSetting.AmpFormat.ToString());
+
+
+
+                                writer.WriteAttributeString("WattHarm", channel.Value.MeasureSetting.WattHarm.ToString());
+
+                                writer.WriteAttributeString("WattSeq", channel.Value.MeasureSetting.WattSeq.ToString());
+
+                                writer.WriteAttributeString("WattRange", channel.Value.MeasureSetting.WattRange.ToString());
+
+                                writer.WriteAttributeString("WattFormat", channel.Value.MeasureSetting.WattFormat.ToString());
 
 
 
@@ -711,7 +711,7 @@ namespace PowerStudio.UserData
                                     // 4} gives Channel1="2" and Channel2="4". ReadXML restores
                                     // only Channel1 to Channel5.
                                     writer.WriteAttributeString(string.Format("Channel{0}", ii), channelNum.ToString());
-                                    ii = (Int32)(ii + 1);
+                                    ii = ii + 1;
                                 }
                             }
 
@@ -1353,7 +1353,7 @@ namespace PowerStudio.UserData
 
                                                 }
 
-                                                ThdRef = (Int32)ThdHz;
+                                                ThdRef = ThdHz;
 
                                             }
 

@@ -34,7 +34,7 @@ namespace PowerStudio.Worksheet
         public static DataGridRow GetDataRowFromCell(DataGridCell cell)
         {
             DataGridRow row = null;
-            FrameworkElement elem = cell as FrameworkElement;
+            FrameworkElement elem = cell;
 
             while (row == null && elem != null)
             {
@@ -68,7 +68,7 @@ namespace PowerStudio.Worksheet
         public static DataGrid GetDataGridFromCell(DataGridCell cell) 
         {
             DataGrid dataGrid = null;
-            FrameworkElement elem = cell as FrameworkElement;
+            FrameworkElement elem = cell;
 
             while (dataGrid == null && elem != null)
             {
