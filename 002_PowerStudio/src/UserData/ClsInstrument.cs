@@ -1141,7 +1141,7 @@ namespace PowerStudio.UserData
 			grouptab.Header.Foreground = Brushes.Red;
 			var chPanel = (UcChannelPanel) grouptab.Content;
 			// Labels above the fitted count turn red: 4 fitted channels mark 5 and 6.
-			for (int i = 1; i <= 6; i++)
+			for (int i = 1; i <= ClsSettingData.MAX_CHANNELS; i++)
 				if (i > fittedChCount)
 					chPanel.ChannelTextDict[i].Foreground = Brushes.Red;
 		}
@@ -1174,7 +1174,7 @@ namespace PowerStudio.UserData
 					if (t.Content is UcChannelPanel) // Change color of Channel Text
 					{
 						var chPanel = (UcChannelPanel)t.Content;
-						for (int i = 1; i <= 6; i++)
+						for (int i = 1; i <= ClsSettingData.MAX_CHANNELS; i++)
 							chPanel.ChannelTextDict[i].Foreground = SystemColors.ControlTextBrush;
 					}
 

@@ -66,7 +66,7 @@ namespace PowerStudio.Setup.Panels
 
             // Grid rows 1 to 6 and the dictionary keys 1 to 6 match channel numbers, and row 0
             // gets none of these controls.
-            for (int i = 1; i <= 6; i++) //there are always 6 comboboxes in the attached channel panel
+            for (int i = 1; i <= ClsSettingData.MAX_CHANNELS; i++) //there are always 6 comboboxes in the attached channel panel
             {
 
                 TextBlock textBlock = new TextBlock();
@@ -248,7 +248,7 @@ namespace PowerStudio.Setup.Panels
                 {
 
                     string strChName = null;
-                    for (int i = 1; i <= 6; i++)
+                    for (int i = 1; i <= ClsSettingData.MAX_CHANNELS; i++)
                     {
                         strChName = String.Format("Channel {0}", i);
                         if (i <= noOfChannels)
