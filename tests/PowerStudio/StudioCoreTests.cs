@@ -133,7 +133,7 @@ namespace PowerStudio.Tests.Studio
             standards.AuthorityName = standards.Authorities[1];
             Assert.Equal(standards.Classes[0], standards.ClassName);
             Assert.Equal(8.0, standards.WattsLimit);
-            // The data's limits are written with a decimal point, whatever culture the program runs in.
+            // The data's limits have a decimal point, whatever culture the program runs in.
             CultureInfo culture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             try

@@ -367,6 +367,8 @@ namespace PowerLink.Specifications
             //We need all the uncertainties as they are all used for some value, i.e. Watts needs Vrdg, Ardg, PF
             double Uvrdg, Uardg, Uvphs, Uaphs;
             BaseSpecification Spec;
+            // The peak current table of the group's shunt, picked with the rms tables below.
+            Dictionary<double, BaseSpecification> ApkSpecs;
             // This is the voltage phase row. The same variable is reused below for the current
             // phase row.
             BaseSpecification SpecPhase = (GetSpecForFequency(VphasSpecsDict, Freq));
@@ -385,11 +387,13 @@ namespace PowerLink.Specifications
                 case Shunt.Internal1A:
                     Spec = GetSpecForFequency(ArmsInt2SpecsDict, Freq);
                     SpecPhase = (GetSpecForFequency(Aphas2SpecsDict, Freq));
+                    ApkSpecs = ApkInt2SpecsDict;
                     break;
 
                 case Shunt.PA4External:
                     Spec = GetSpecForFequency(ArmsExtSpecsDict, Freq);
                     SpecPhase = (GetSpecForFequency(AphasExtSpecsDict, Freq));
+                    ApkSpecs = ApkExtSpecsDict;
                     break;
 
                 case Shunt.Internal30A:
@@ -397,6 +401,7 @@ namespace PowerLink.Specifications
                 default:
                     Spec = GetSpecForFequency(ArmsInt1SpecsDict, Freq);
                     SpecPhase = (GetSpecForFequency(Aphas1SpecsDict, Freq));
+                    ApkSpecs = ApkInt1SpecsDict;
                     break;
             }
             
@@ -492,7 +497,7 @@ namespace PowerLink.Specifications
                 case MeasurementType.Apkp:
                 case MeasurementType.Apkn:
                 case MeasurementType.Apk:
-                    Spec = GetSpecForFequency(intShunt == Shunt.Internal1A ? ApkInt2SpecsDict : intShunt == Shunt.PA4External ? ApkExtSpecsDict : ApkInt1SpecsDict, Freq);
+                    Spec = GetSpecForFequency(ApkSpecs, Freq);
                     Unc = Spec.AbsUncertainty(Reading, ArngPk, Freq, 0);  
                     break;
 

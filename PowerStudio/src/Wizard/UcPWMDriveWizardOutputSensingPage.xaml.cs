@@ -204,11 +204,7 @@ namespace PowerStudio.Wizard
         {
             // Update the page contorls.
             if (PWMDriveOutputSensingPage.IsVisible)
-            {
-                _OutputCTPriCurrent = Convert.ToInt32(myWizard.OutputCurrentScaling);
-                _OutputExtScaling = 1.0 / myWizard.OutputExtShuntScaling;
                 UpdatePage();
-            }
             else
             {
                 // Update the wizard with the current settings.
@@ -230,6 +226,8 @@ namespace PowerStudio.Wizard
             PWMOutputSensingEXT.Checked -= new RoutedEventHandler(PWMOutputSensingEXT_Checked);
 
             // Determine the output current transducer values and display on screen.
+            _OutputCTPriCurrent = (int)Math.Round(myWizard.OutputCurrentScaling * _OutputCTSecCurrent);
+            _OutputExtScaling = 1.0 / myWizard.OutputExtShuntScaling;
             OutputCTPriCurrentTextBox.Text = myWizard.OutputCurrentScaling.ToString("0");
             // The box shows the reciprocal of the stored value, e.g. a stored 2 shows "0.5". The
             // CT box shows the scaling with no decimals.

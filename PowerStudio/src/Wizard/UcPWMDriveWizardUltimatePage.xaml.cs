@@ -65,7 +65,6 @@ namespace PowerStudio.Wizard
             }
             if (myWizard.OutputSensing != ClsPWMDriveWizard.SensingConfiguration.NoSensing)
             {
-                ConnTable.Visibility = Visibility.Visible;
                 if (myWizard.OutputIs3Phase)
                 {
                     ConnTable.AddToRight("A" + curT++, UcConnTable.GetText(myWizard.OutputSensing, myWizard.InstrumentType, myWizard.OutputGroupIsUsing1AShunt));
@@ -76,11 +75,8 @@ namespace PowerStudio.Wizard
                     ConnTable.AddToRight("A" + curT++, UcConnTable.GetText(myWizard.OutputSensing, myWizard.InstrumentType, myWizard.OutputGroupIsUsing1AShunt));
                 }
             }
-            else
-            {
-                // The table is collapsed only when neither input nor output sensing adds a row.
-                ConnTable.Visibility = curT > 1 ? Visibility.Visible : Visibility.Collapsed;
-            }
+            // The table is collapsed only when neither input nor output sensing adds a row.
+            ConnTable.Visibility = curT > 1 ? Visibility.Visible : Visibility.Collapsed;
 
         }
 
