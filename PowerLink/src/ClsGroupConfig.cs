@@ -253,7 +253,7 @@ namespace PowerLink
             int DC = -1;
             if (GroupDict.ContainsKey(group))
             {
-                DC = GroupDict[group].GetThdSequence(measType);
+                DC = GroupDict[group].GetThdDcIncluded(measType);
             }
             return DC;
         }

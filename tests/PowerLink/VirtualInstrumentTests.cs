@@ -98,6 +98,9 @@ namespace PowerStudio.Tests.PowerLink
             double thd = Math.Sqrt(sum) / harms[1].MagAvg * 100;
             Assert.InRange(link.GetStdResult(MeasurementType.Athd, InstChNum.Ch1), thd * 0.9, thd * 1.1);
             Assert.Null(link.GetHarmonicResult(MeasurementType.VHarm, InstChNum.Ch1));
+            // Odd orders only, DC left out: the DC setting is read back as set, not the sequence.
+            link.GroupConfig.SetThdConfig(MeasurementType.Athd, true, 15, 1, 0, 0, 1);
+            Assert.Equal(0, link.GroupConfig.GetThdDCIncluded(MeasurementType.Athd, 1));
         }
 
         [Fact]
