@@ -83,6 +83,7 @@ namespace PowerStudio.Tests.Studio
                 Tuple.Create("=A1+2)", CalcErrorEnum.EXTRACLOSE),
                 Tuple.Create("=A4*2", CalcErrorEnum.UNRECOGNISEDLOCATION),
                 Tuple.Create("=AB1", CalcErrorEnum.UNRECOGNISEDCHAR),
+                Tuple.Create("=A1+-", CalcErrorEnum.UNKOWN),
             };
             foreach (var c in cases)
             {

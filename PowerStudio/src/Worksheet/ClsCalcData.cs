@@ -872,7 +872,7 @@ namespace PowerStudio.Worksheet
                 if (CopyList[i].Token == CalcEnum.UNARYMINUS)
                 {
                     bool flag = false;
-                    for (int j = 1; j < CopyList.Count; j++)
+                    for (int j = i + 1; j < CopyList.Count; j++)
                     {
                         if (CopyList[i + 1].Token == CalcEnum.NUMBER)
                         {
