@@ -518,12 +518,12 @@ namespace PowerStudio.Reports
                 {
                     var selectionScroll =
                             ((System.Windows.Data.CollectionView)System.Windows.Data.CollectionViewSource.GetDefaultView(_ContactList));
-                    // The list buttons come back only when there is something to act on. With an
-                    // empty list they stay as they were.
+                    // The list buttons come back even with an empty list, so New can be pressed;
+                    // Edit is shown only when there is something to act on.
+                    ContactListControls.IsEnabled = true;
                     if (selectionScroll.IsEmpty == false)
                     {
                         editButton.Visibility = Visibility.Visible;
-                        ContactListControls.IsEnabled = true;
                     }
                     else // Nothing in the list for the Edit button to operate on.
                     {
