@@ -302,8 +302,8 @@ namespace PowerLink
                             case Mode.INT:
                                 WriteCmdDirect(string.Format(":MOD:INT:ST:METH {0}", (int)GrpConfPair.Value.IntegStartMethod), 0);
                                 // The target PF goes through string.Format with the current
-                                // culture. The decimal separator therefore follows the PC's locale
-                                // settings.
+                                // culture, which the config worker sets to invariant, so the
+                                // decimal separator is '.' whatever the PC's locale.
                                 WriteCmdDirect(string.Format(":MOD:INT:PF {0}", GrpConfPair.Value.IntegTargetPF), 0);
                                 break;
                             default:
